@@ -1,0 +1,1164 @@
+using System;
+using System.Runtime.InteropServices;
+
+internal partial class Module1
+{
+    private const int E_POINTER = unchecked((int)0x80004003);
+    private const int E_INVALIDARG = unchecked((int)0x80070057);
+    private const int E_NOINTERFACE = unchecked((int)0x80004002);
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(eu* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(bm* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(bs* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(es* a, int @null)
+    {
+        // A nonzero second argument raises E_POINTER. This form is reached only through
+        // comparisons against the literal null, and 0 is the only value expected here.
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        // The wrapper's first 32-bit slot holds the interface pointer, so null means no interface
+        // is attached.
+        return *(int*)a == 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(eu* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(bm* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(bs* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(int @null, bm* p)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return IsNotNull(p, 0);
+    }
+
+    internal static unsafe ATL.ATLSTRINGRESOURCEIMAGE* FindStringResourceImage(HINSTANCE__* hInstance, uint id)
+    {
+        // String resources are stored in blocks of 16, and block numbers start at 1, so id 37
+        // lives in block 37 / 16 + 1 = 3. Resource type 6 is the Win32 string-table type
+        // (RT_STRING).
+        HRSRC__* resource = FindResourceW(hInstance, (ushort)((id >> 4) + 1u), 6);
+        if (resource == null)
+        {
+            return null;
+        }
+        return czy(hInstance, resource, id);
+    }
+
+    /// <summary>
+    /// Same block lookup as the overload above, but restricted to one language, so a missing
+    /// translation returns null instead of falling back to another language.
+    /// </summary>
+    internal static unsafe ATL.ATLSTRINGRESOURCEIMAGE* FindStringResourceImage(HINSTANCE__* hInstance, uint id, ushort wLanguage)
+    {
+        HRSRC__* resource = FindResourceExW(hInstance, 6, (ushort)((id >> 4) + 1u), wLanguage);
+        if (resource == null)
+        {
+            return null;
+        }
+        return czy(hInstance, resource, id);
+    }
+
+    internal static unsafe _variant_t* ConstructVariant(_variant_t* a, int lSrc, ushort vtSrc)
+    {
+        // Only VT_I4, VT_ERROR and VT_BOOL are accepted; any other type raises E_INVALIDARG
+        // through _com_issue_error.
+        if (vtSrc != (ushort)VarEnum.VT_I4 && vtSrc != (ushort)VarEnum.VT_ERROR && vtSrc != (ushort)VarEnum.VT_BOOL)
+        {
+            _com_issue_error(E_INVALIDARG);
+        }
+        if (vtSrc == (ushort)VarEnum.VT_ERROR)
+        {
+            *(short*)a = (short)VarEnum.VT_ERROR;
+            *(int*)((nint)a + 8) = lSrc;
+        }
+        else if (vtSrc == (ushort)VarEnum.VT_BOOL)
+        {
+            *(short*)a = (short)VarEnum.VT_BOOL;
+            *(short*)((nint)a + 8) = (short)(lSrc != 0 ? -1 : 0);
+        }
+        else
+        {
+            *(short*)a = (short)VarEnum.VT_I4;
+            *(int*)((nint)a + 8) = lSrc;
+        }
+        return a;
+    }
+
+    internal static unsafe _variant_t* ConstructVariant(_variant_t* a, [MarshalAs(UnmanagedType.U1)] bool boolSrc)
+    {
+        *(short*)a = (short)VarEnum.VT_BOOL;
+        *(short*)((nint)a + 8) = (short)(boolSrc ? -1 : 0);
+        return a;
+    }
+
+    internal static unsafe _variant_t* ConstructVariant(_variant_t* a, uint uiSrc)
+    {
+        *(short*)a = (short)VarEnum.VT_UINT;
+        *(int*)((nint)a + 8) = (int)uiSrc;
+        return a;
+    }
+
+    internal static unsafe _variant_t* ConstructVariant(_variant_t* a, long i8Src)
+    {
+        *(short*)a = (short)VarEnum.VT_I8;
+        *(long*)((nint)a + 8) = i8Src;
+        return a;
+    }
+
+    internal static unsafe void CopyChars(char* pszDest, int nDestLength, char* pszSrc, int nSrcLength)
+    {
+        // -1 means the source is null-terminated; its length plus the terminator is measured and
+        // copied. Any other value copies exactly that many characters with no terminator added.
+        if (nSrcLength == -1)
+        {
+            nSrcLength = (int)wcslen(pszSrc) + 1;
+        }
+        // wmemcpy_s fails when the destination is shorter than the source, and its error code is
+        // passed to bva rather than ignored.
+        bva(wmemcpy_s(pszDest, (uint)nDestLength, pszSrc, (uint)nSrcLength));
+    }
+
+    internal static unsafe void UpdateProgress(VdCConversionInformationHandler* a, br* rspiVariableDescription, uint ulProgressValue, uint uiDescriptionID, [MarshalAs(UnmanagedType.U1)] bool bIsAbsoluteProgressValue)
+    {
+        // Progress is reported only when ddf returns nonzero for the description text stored at
+        // offset 12 and this description id.
+        if (ddf((dsstl.bf*)((nint)a + 12), uiDescriptionID) != 0)
+        {
+            dcu(a, rspiVariableDescription, ulProgressValue, (dsstl.bf*)((nint)a + 12), bIsAbsoluteProgressValue);
+        }
+    }
+
+    internal static unsafe void Destroy(VdCVersionInfo* a)
+    {
+        // A zero handle means nothing was opened, so it is released only when nonzero.
+        uint handle = (uint)(*(int*)a);
+        if (handle != 0u)
+        {
+            fio(handle);
+        }
+    }
+
+    internal static unsafe dsstl.bf* GetFirstText(DsCImportOperationInfo* a)
+    {
+        return (dsstl.bf*)a;
+    }
+
+    internal static unsafe cd* GetFirstDescriptions(DsCImportOperationInfo* a)
+    {
+        return (cd*)((nint)a + 28);
+    }
+
+    internal static unsafe fr* GetImportOptions(DsCImportOperationInfo* a)
+    {
+        return (fr*)((nint)a + 32);
+    }
+
+    internal static unsafe dsstl.bf* GetSecondText(DsCImportOperationInfo* a)
+    {
+        return (dsstl.bf*)((nint)a + 36);
+    }
+
+    internal static unsafe cd* GetSecondDescriptions(DsCImportOperationInfo* a)
+    {
+        return (cd*)((nint)a + 64);
+    }
+
+    internal static unsafe void MakeLower(dsstl.bf* a)
+    {
+        // The buffer size passed is the length plus one for the terminator. _wcslwr_s fails when
+        // the size does not cover the null, so this count must stay in step with the length field
+        // at offset 16.
+        _wcslwr_s(chc((std.cz*)a), (uint)(*(int*)((nint)a + 16) + 1));
+    }
+
+    internal static unsafe ATL.bl* Assign(ATL.bl* a, ATL.bl* strSrc)
+    {
+        cgq((ATL.ds*)a, (ATL.ds*)strSrc);
+        return a;
+    }
+
+    internal static unsafe int ReverseFind(ATL.bl* a, [MarshalAs(UnmanagedType.U2)] char ch)
+    {
+        char* buffer = *(char**)a;
+        // Returns the index of the last occurrence of ch, or -1 when ch does not occur. The search
+        // stops at the first null, so characters after an embedded null are never found.
+        char* found = wcsrchr(buffer, ch);
+        if (found == null)
+        {
+            return -1;
+        }
+        return (int)(found - buffer);
+    }
+
+    internal static unsafe int LoadString(ATL.bl* a, uint nID)
+    {
+        // Finds which loaded module holds the string with this id; when no module does, the string
+        // is left unchanged and 0 is returned.
+        HINSTANCE__* instance = daa(nID, 0);
+        if (instance == null)
+        {
+            return 0;
+        }
+        return LoadString(a, instance, nID);
+    }
+
+    internal static unsafe br* ConstructEmpty(br* a)
+    {
+        *(int*)a = 0;
+        return a;
+    }
+
+    internal static unsafe br* ConstructCopy(br* a, br* cp)
+    {
+        return dfc(a, *(int*)cp);
+    }
+
+    internal static unsafe void Destroy(br* a)
+    {
+        dfd(a);
+    }
+
+    internal static unsafe BASICVARDESC.IVDVariableDescription* GetInterfacePtr(br* a)
+    {
+        return *(BASICVARDESC.IVDVariableDescription**)a;
+    }
+
+    internal static unsafe BASICVARDESC.IVDVariableDescription* Dereference(br* a)
+    {
+        BASICVARDESC.IVDVariableDescription* pointer = *(BASICVARDESC.IVDVariableDescription**)a;
+        // Raises E_POINTER instead of returning null, so callers can call through the result
+        // without checking it. Use GetInterfacePtr where null is an acceptable answer.
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    internal static unsafe dj* ConstructEmpty(dj* a)
+    {
+        *(int*)a = 0;
+        return a;
+    }
+
+    internal static unsafe dj* ConstructCopy(dj* a, dj* cp)
+    {
+        return dff(a, *(int*)cp);
+    }
+
+    internal static unsafe void Destroy(ed* a)
+    {
+        dfj(a);
+    }
+
+    internal static unsafe BASICVARDESC.IVDMetaInformation* Dereference(ed* a)
+    {
+        BASICVARDESC.IVDMetaInformation* pointer = *(BASICVARDESC.IVDMetaInformation**)a;
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool HasInterface(ed* a)
+    {
+        return *(int*)a != 0;
+    }
+
+    internal static unsafe void Destroy(ee* a)
+    {
+        dfm(a);
+    }
+
+    internal static unsafe void Destroy(bn* a)
+    {
+        dfo(a);
+    }
+
+    internal static unsafe void Destroy(bo* a)
+    {
+        dfp(a);
+    }
+
+    internal static unsafe void Destroy(ei* a)
+    {
+        dfw(a);
+    }
+
+    internal static unsafe void Destroy(ej* a)
+    {
+        dfz(a);
+    }
+
+    internal static unsafe void Destroy(eq* a)
+    {
+        dgb(a);
+    }
+
+    internal static unsafe BASICVARDESC.IVDVariableDescriptionInfo* Dereference(eq* a)
+    {
+        BASICVARDESC.IVDVariableDescriptionInfo* pointer = *(BASICVARDESC.IVDVariableDescriptionInfo**)a;
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    internal static unsafe void Destroy(bq* a)
+    {
+        dgc(a);
+    }
+
+    internal static unsafe void Destroy(cd* a)
+    {
+        dge(a);
+    }
+
+    internal static unsafe BASICVARDESC.IVDVariableDescriptions* Dereference(cd* a)
+    {
+        BASICVARDESC.IVDVariableDescriptions* pointer = *(BASICVARDESC.IVDVariableDescriptions**)a;
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    internal static unsafe void Destroy(bp* a)
+    {
+        dgf(a);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool AreNotEqual(fe* a, fe* iCmp)
+    {
+        return !dgg(a, iCmp);
+    }
+
+    internal static unsafe CONVERTERMANAGER._IVDImportExportEvents* Dereference(ff* a)
+    {
+        CONVERTERMANAGER._IVDImportExportEvents* pointer = *(CONVERTERMANAGER._IVDImportExportEvents**)a;
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    internal static unsafe BusConverter.IVDBusImportOptions* GetInterfacePtr(fr* a)
+    {
+        return *(BusConverter.IVDBusImportOptions**)a;
+    }
+
+    internal static unsafe BusConverter.IVDBusImportOptions* Dereference(fr* a)
+    {
+        BusConverter.IVDBusImportOptions* pointer = *(BusConverter.IVDBusImportOptions**)a;
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool HasInterface(fr* a)
+    {
+        return *(int*)a != 0;
+    }
+
+    internal static unsafe void Destroy(lj* a)
+    {
+        dgk(a);
+    }
+
+    internal static unsafe BASICVARDESC.IVDCollectionBase* Dereference(lj* a)
+    {
+        BASICVARDESC.IVDCollectionBase* pointer = *(BASICVARDESC.IVDCollectionBase**)a;
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool HasInterface(lj* a)
+    {
+        return *(int*)a != 0;
+    }
+
+    /// <summary>
+    /// Stores the value and then sets the presence flag right after it. HasValue reads only that
+    /// flag, so both writes are needed together.
+    /// </summary>
+    internal static unsafe lk* SetValue(lk* a, BASICVARDESC.vdacVDAccessibilityConstants* newVal)
+    {
+        *(int*)a = *(int*)newVal;
+        *(sbyte*)((nint)a + 4) = 1;
+        return a;
+    }
+
+    internal static unsafe ll* SetValue(ll* a, BASICVARDESC.vdmvcVDMetaInformationVisibilityConstants* newVal)
+    {
+        *(int*)a = *(int*)newVal;
+        *(sbyte*)((nint)a + 4) = 1;
+        return a;
+    }
+
+    internal static unsafe bh* SetValue(bh* a, uint* newVal)
+    {
+        *(int*)a = *(int*)newVal;
+        *(sbyte*)((nint)a + 4) = 1;
+        return a;
+    }
+
+    /// <summary>
+    /// For the double form the flag sits at offset 8, directly after the 8-byte value, rather than
+    /// at offset 4.
+    /// </summary>
+    internal static unsafe lm* SetValue(lm* a, double* newVal)
+    {
+        *(double*)a = *newVal;
+        *(sbyte*)((nint)a + 8) = 1;
+        return a;
+    }
+
+    internal static unsafe ln* SetValue(ln* a, uint* newVal)
+    {
+        *(int*)a = *(int*)newVal;
+        *(sbyte*)((nint)a + 4) = 1;
+        return a;
+    }
+
+    internal static unsafe int LoadString(dsstl.bf* a, HINSTANCE__* hInst, uint nID)
+    {
+        return cln(a, hInst, nID) ? 1 : 0;
+    }
+
+    internal static unsafe ATL.bl* ConstructString(ATL.bl* a, char* pch, int nLength, ATL.IAtlStringMgr* pStringMgr)
+    {
+        cgo((ATL.ds*)a, pch, nLength, pStringMgr);
+        return a;
+    }
+
+    internal static unsafe int LoadString(ATL.bl* a, HINSTANCE__* hInstance, uint nID)
+    {
+        ATL.ATLSTRINGRESOURCEIMAGE* image = FindStringResourceImage(hInstance, nID);
+        if (image == null)
+        {
+            return 0;
+        }
+        // The image starts with a 16-bit character count followed by that many UTF-16 characters,
+        // with no terminator. The count is passed as the source length so CopyChars never has to
+        // scan for a null.
+        int length = *(ushort*)image;
+        CopyChars(cgs((ATL.ds*)a, length), length, (char*)((nint)image + 2), *(ushort*)image);
+        // Sets the string length to the copied count; the buffer obtained just before is not
+        // null-terminated by the copy itself.
+        cgt((ATL.ds*)a, length);
+        return 1;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool CheckImplicitLoad(ATL.bl* a, void* pv)
+    {
+        bool loaded = false;
+        // A pointer value below 0x10000 is taken as a resource id rather than a string address.
+        // This mirrors MAKEINTRESOURCE, where the low 64 KB of the address space never holds valid
+        // data.
+        if (pv != null && ((nint)pv & -65536) == 0)
+        {
+            // The result of the load is ignored, so true means only that pv was treated as an id,
+            // not that a string was found.
+            LoadString(a, (uint)(ushort)(nint)pv);
+            loaded = true;
+        }
+        return loaded;
+    }
+
+    internal static unsafe ed* ConstructEmpty(ed* a)
+    {
+        *(int*)a = 0;
+        return a;
+    }
+
+    internal static unsafe ed* ConstructCopy(ed* a, ed* cp)
+    {
+        return dgu(a, *(int*)cp);
+    }
+
+    internal static unsafe BASICVARDESC.IVDMetaInformations* Dereference(ee* a)
+    {
+        BASICVARDESC.IVDMetaInformations* pointer = *(BASICVARDESC.IVDMetaInformations**)a;
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    internal static unsafe ei* ConstructEmpty(ei* a)
+    {
+        *(int*)a = 0;
+        return a;
+    }
+
+    internal static unsafe ei* ConstructCopy(ei* a, ei* cp)
+    {
+        return dgv(a, *(int*)cp);
+    }
+
+    internal static unsafe BASICVARDESC.IVDRelatedFile* GetInterfacePtr(ei* a)
+    {
+        return *(BASICVARDESC.IVDRelatedFile**)a;
+    }
+
+    internal static unsafe BASICVARDESC.IVDRelatedFile* Dereference(ei* a)
+    {
+        BASICVARDESC.IVDRelatedFile* pointer = *(BASICVARDESC.IVDRelatedFile**)a;
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    internal static unsafe BASICVARDESC.IVDRelatedFiles* Dereference(ej* a)
+    {
+        BASICVARDESC.IVDRelatedFiles* pointer = *(BASICVARDESC.IVDRelatedFiles**)a;
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    internal static unsafe bs* ConstructEmpty(bs* a)
+    {
+        *(int*)a = 0;
+        return a;
+    }
+
+    internal static unsafe BASICVARDESC.IVDBusCluster* GetInterfacePtr(bs* a)
+    {
+        return *(BASICVARDESC.IVDBusCluster**)a;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool HasValue(ll* a)
+    {
+        return *(byte*)((nint)a + 4) != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool HasValue(lm* a)
+    {
+        return *(byte*)((nint)a + 8) != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool HasValue(ln* a)
+    {
+        return *(byte*)((nint)a + 4) != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsSameObject(ff* a, CONVERTERMANAGER._IVDImportExportEvents* p)
+    {
+        // Pointer identity is checked first as a fast path. Only when the pointers differ does dil
+        // decide, and a return of 0 from it counts as the same object.
+        if (*(CONVERTERMANAGER._IVDImportExportEvents**)a == p)
+        {
+            return true;
+        }
+        return dil(a, p) == 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(int @null, cd* p)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return IsNotNull(p, 0);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(int @null, br* p)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return IsNotNull(p, 0);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool AreNotEqual(sbyte* _L, dsstl.bf* _R)
+    {
+        return !diw(_L, _R);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(int @null, dc* p)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return ctp(p, 0);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(int @null, ed* p)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return IsNotNull(p, 0);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(int @null, ei* p)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return IsNotNull(p, 0);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(int @null, bs* p)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return IsNotNull(p, 0);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(br* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(ed* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(ei* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(cd* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(cd* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(br* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(ed* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(ei* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    internal static unsafe void AssignAnsi(dsstl.bf* pStr, sbyte* pszSrc)
+    {
+        // ctm gets the first chance to handle the source. The ANSI conversion below runs only when
+        // ctm reports that it did not handle it.
+        if (!ctm(pStr, (void*)pszSrc))
+        {
+            SetAnsiText(pStr, pszSrc, (int)strlen(pszSrc));
+        }
+    }
+
+    internal static unsafe void SetAnsiText(dsstl.bf* a, sbyte* pszSrc, int nLen)
+    {
+        // The count includes one extra byte so the source terminator is converted as well; pszSrc
+        // must therefore be null-terminated at nLen. Code page 0 is CP_ACP, the system ANSI code
+        // page.
+        int count = nLen + 1;
+        // The destination buffer is sized to nLen characters, and the final length is then set to
+        // nLen. This assumes each ANSI byte produces exactly one UTF-16 unit, which holds for
+        // single-byte code pages.
+        MultiByteToWideChar(0u, 0u, pszSrc, count, cdf(a, (uint)nLen, true), count);
+        cdg(a, (uint)nLen);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(ee* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(ej* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    /// <summary>
+    /// Compares the whole of the left string against the right string using both stored lengths, so
+    /// embedded nulls count and no terminator is needed.
+    /// </summary>
+    internal static unsafe int Compare(std.cz* a, std.cz* _Right)
+    {
+        uint rightLength = (uint)(*(int*)((nint)_Right + 16));
+        return dji(a, 0u, (uint)(*(int*)((nint)a + 16)), chc(_Right), rightLength);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(ee* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(ej* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    /// <summary>
+    /// Scalar deleting destructor. Bit 0 of flags decides whether the memory is freed after the
+    /// members are destroyed; without it only the destruction runs, as for objects that are not
+    /// heap-allocated.
+    /// </summary>
+    internal static unsafe void* DeletingDestroy(DsCImportOperationInfo* a, uint flags)
+    {
+        dmc(a);
+        if ((flags & 1u) != 0u)
+        {
+            delete((void*)a);
+        }
+        return (void*)a;
+    }
+
+    internal static unsafe cd* ConstructCopy(cd* a, cd* cp)
+    {
+        return dmq(a, *(int*)cp);
+    }
+
+    internal static unsafe void Destroy(ce* a)
+    {
+        dmr(a);
+    }
+
+    internal static unsafe void Destroy(fr* a)
+    {
+        dmt(a);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool AreNotEqual(lr* a, lr* iCmp)
+    {
+        return !AreEqual(a, iCmp);
+    }
+
+    internal static unsafe br* GetVariableDescription(lr* a)
+    {
+        return (br*)((nint)a + 20);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool AreEqual(lr* a, lr* iCmp)
+    {
+        // Two iterators are equal when both the 32-bit position at offset 8 and the byte at offset
+        // 12 match. The object at offset 20 takes no part in equality.
+        return *(int*)((nint)a + 8) == *(int*)((nint)iCmp + 8) && *(byte*)((nint)a + 12) == *(byte*)((nint)iCmp + 12);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(int @null, cd* p)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)p == 0;
+    }
+
+    internal static unsafe br* AssignFromUnknown(br* a, IUnknown* p)
+    {
+        int hr = dnh(a, p);
+        // E_NOINTERFACE is tolerated and leaves the wrapper in whatever state dnh set, so the
+        // caller must test for null afterwards. Every other failure HRESULT raises an error.
+        if (hr < 0 && hr != E_NOINTERFACE)
+        {
+            _com_issue_error(hr);
+        }
+        return a;
+    }
+
+    internal static unsafe CONVERTERMANAGER.IVDImportExportOptions* Dereference(ce* a)
+    {
+        CONVERTERMANAGER.IVDImportExportOptions* pointer = *(CONVERTERMANAGER.IVDImportExportOptions**)a;
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(ce* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(di* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(ce* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(di* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    /// <summary>
+    /// Takes ownership of the source variant. The current content is released first, the 16 bytes
+    /// are moved, and the source is set to VT_EMPTY so it is never cleared twice.
+    /// </summary>
+    internal static unsafe void Attach(_variant_t* a, tagVARIANT* varSrc)
+    {
+        bxw(a);
+        memcpy_s((void*)a, 16u, (void*)varSrc, 16u);
+        *(short*)varSrc = (short)VarEnum.VT_EMPTY;
+    }
+
+    internal static unsafe void Destroy(DsCCommonBusDataMessage* a)
+    {
+        cos((di*)a);
+    }
+
+    internal static unsafe di* GetMessagePtr(DsCCommonBusDataMessage* a)
+    {
+        return (di*)a;
+    }
+
+    internal static unsafe BASICVARDESC.IVDBusController* Dereference(bv* a)
+    {
+        BASICVARDESC.IVDBusController* pointer = *(BASICVARDESC.IVDBusController**)a;
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    internal static unsafe void Destroy(bw* a)
+    {
+        dsi(a);
+    }
+
+    internal static unsafe BASICVARDESC.IVDBusConnector* Dereference(bw* a)
+    {
+        BASICVARDESC.IVDBusConnector* pointer = *(BASICVARDESC.IVDBusConnector**)a;
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    internal static unsafe BASICVARDESC.IVDBusConnector* GetInterfacePtr(bw* a)
+    {
+        return *(BASICVARDESC.IVDBusConnector**)a;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(int @null, bw* p)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return IsNotNull(p, 0);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(bw* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(bw* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    internal static unsafe _variant_t* ConstructVariant(_variant_t* a, ulong ui8Src)
+    {
+        *(short*)a = (short)VarEnum.VT_UI8;
+        *(long*)((nint)a + 8) = (long)ui8Src;
+        return a;
+    }
+
+    internal static unsafe BASICVARDESC.IVDBusNetworkNode* Dereference(bu* a)
+    {
+        BASICVARDESC.IVDBusNetworkNode* pointer = *(BASICVARDESC.IVDBusNetworkNode**)a;
+        if (pointer == null)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return pointer;
+    }
+
+    internal static unsafe void Destroy(bv* a)
+    {
+        duh(a);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool HasInterface(bv* a)
+    {
+        return *(int*)a != 0;
+    }
+
+    internal static unsafe BASICVARDESC.IVDBusController* GetInterfacePtr(bv* a)
+    {
+        return *(BASICVARDESC.IVDBusController**)a;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(int @null, bv* p)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return IsNotNull(p, 0);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(bv* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(bv* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    internal static unsafe void Destroy(bu* a)
+    {
+        dwk(a);
+    }
+
+    internal static unsafe BASICVARDESC.IVDBusNetworkNode* GetInterfacePtr(bu* a)
+    {
+        return *(BASICVARDESC.IVDBusNetworkNode**)a;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(int @null, bu* p)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return IsNotNull(p, 0);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(bu* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(bu* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsZero(ds_double_isnull* a, double* _D)
+    {
+        // Treats a value as zero when its magnitude is no larger than its own magnitude scaled by
+        // double epsilon. For any finite nonzero value that inequality fails, so only 0 and -0
+        // count as zero here; NaN also yields true because both comparisons are false.
+        return !(fabs(*_D * 2.220446049250313e-16) < fabs(0d - *_D));
+    }
+
+    /// <summary>
+    /// Returns 0 when the two values differ by less than the tolerance, 1 when the first is larger,
+    /// -1 when it is smaller, and -2 when either value is NaN. Callers must handle -2 separately;
+    /// it is not an ordering result.
+    /// </summary>
+    internal static unsafe int CompareDoubles(ds_double_compare* a, double* _V1, double* _V2)
+    {
+        if (_isnan(*_V1) == 0 && _isnan(*_V2) == 0)
+        {
+            double tolerance;
+            double difference = *_V1 - *_V2;
+            // The first byte of the comparer picks the tolerance: nonzero uses double epsilon,
+            // zero uses float epsilon. For example, 1.0 and 1.0000001 differ by 1e-7, which counts
+            // as equal under the float tolerance and as unequal under the double tolerance.
+            if (*(byte*)a != 0)
+            {
+                tolerance = 2.220446049250313e-16;
+            }
+            else
+            {
+                tolerance = 1.1920928955078125e-07;
+            }
+            // The tolerance is absolute, not relative, so large magnitudes almost never compare
+            // equal unless they are bit-identical. For example, 1e10 and 1e10 + 1 give 1 under
+            // both tolerances.
+            if (fabs(difference) < tolerance)
+            {
+                return 0;
+            }
+            if (difference > 0d)
+            {
+                return 1;
+            }
+            return -1;
+        }
+        return -2;
+    }
+
+    internal static unsafe void Destroy(eb* a)
+    {
+        dzg(a);
+    }
+
+    internal static unsafe void Destroy(eg* a)
+    {
+        dzn(a);
+    }
+}
