@@ -47,6 +47,14 @@ internal class DsCBUSConversionHelper : IDisposable
 	}
 
 	/*********************************************************************
+	   Set alternative language for additional info.
+	*********************************************************************/
+	public void SetAlternativeLanguage(string strlanguage)
+	{
+	   m_pAlternativeLanguage = strlanguage;
+	}
+
+	/*********************************************************************
 	   Add a class for additional info.
 	*********************************************************************/
 	public DsCCodingInfo AddCodingInfo(ICoding pCoding)
@@ -161,6 +169,23 @@ internal class DsCBUSConversionHelper : IDisposable
 	{
 	   Dispose(true);
 	   GC.SuppressFinalize(this);
+	}
+
+	/*********************************************************************
+	   Map the protocol of a cluster to the cluster type: CAN and LIN to
+	   their constants, anything else unknown.
+	*********************************************************************/
+	public static BASICVARDESC.vdbctcVDBusClusterTypeConstants BusProtocol2VarDesc(ProtocolType protocol)
+	{
+	   switch (protocol)
+	   {
+	      case ProtocolType.CAN:
+	         return BASICVARDESC.vdbctcVDBusClusterTypeConstants.vdbctcCAN;
+	      case ProtocolType.LIN:
+	         return BASICVARDESC.vdbctcVDBusClusterTypeConstants.vdbctcLIN;
+	      default:
+	         return BASICVARDESC.vdbctcVDBusClusterTypeConstants.vdbctcUnknown;
+	   }
 	}
 
 	public static unsafe CmnDSBaseInterfaces.BaseType determinGenericBaseType(long* rBitLength)

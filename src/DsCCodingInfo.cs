@@ -16,6 +16,11 @@ internal class DsCCodingInfo : IDisposable
 	private double m_dblMaxWeak;
 	private string m_pDisplayFormat;
 
+	public DsCCodingInfo(ICoding pCoding)
+	{
+	   m_pCoding = pCoding;
+	}
+
 	/*********************************************************************
 	   Cleanup of DsCCodingInfo
 	*********************************************************************/
@@ -61,6 +66,14 @@ internal class DsCCodingInfo : IDisposable
 	public string GetDisplayFormat()
 	{
 	   return m_pDisplayFormat;
+	}
+
+	/*********************************************************************
+	   Set the DisplayFormat for additional info.
+	*********************************************************************/
+	public void SetDisplayFormat(string strDisplayFormat)
+	{
+	   m_pDisplayFormat = strDisplayFormat;
 	}
 
 	/*********************************************************************

@@ -357,7 +357,7 @@ internal partial class Module1
 
   internal static unsafe void DestroyNodeValue(std.PtrListTypes._Node* node)
   {
-    DestroyItem((ItemPtr*) ((byte*) node + 8));
+    ReleasePtr((ItemPtr*) ((byte*) node + 8));
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
@@ -864,7 +864,7 @@ internal partial class Module1
   {
     // This is true only for pointers into the current characters. The terminator position counts
     // as outside.
-    return _Ptr != null && _Ptr >= GetStringData(text) && GetStringData(text) + *(int*) ((byte*) text + 16) > _Ptr;
+    return _Ptr != null && _Ptr >= GetCString(text) && GetCString(text) + *(int*) ((byte*) text + 16) > _Ptr;
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
@@ -919,7 +919,7 @@ internal partial class Module1
 
   internal static unsafe void AssignFromString(dsstl.UnicodeString* pStr, std.NarrowString* src)
   {
-    AssignAnsiString(pStr, GetCString(src));
+    AssignAnsi((dsstl.bf*) pStr, GetCString(src));
   }
 
   internal static unsafe void DeleteMatchResults(boost.WideMatchResults* x)

@@ -216,7 +216,7 @@ internal partial class Module1
         // The buffer size passed is the length plus one for the terminator. _wcslwr_s fails when
         // the size does not cover the null, so this count must stay in step with the length field
         // at offset 16.
-        _wcslwr_s(chc((std.cz*)a), (uint)(*(int*)((nint)a + 16) + 1));
+        _wcslwr_s(GetWideData((std.WideString*)a), (uint)(*(int*)((nint)a + 16) + 1));
     }
 
     internal static unsafe ATL.bl* Assign(ATL.bl* a, ATL.bl* strSrc)
@@ -263,7 +263,7 @@ internal partial class Module1
 
     internal static unsafe void Destroy(br* a)
     {
-        dfd(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe BASICVARDESC.IVDVariableDescription* GetInterfacePtr(br* a)
@@ -296,7 +296,7 @@ internal partial class Module1
 
     internal static unsafe void Destroy(ed* a)
     {
-        dfj(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe BASICVARDESC.IVDMetaInformation* Dereference(ed* a)
@@ -317,32 +317,32 @@ internal partial class Module1
 
     internal static unsafe void Destroy(ee* a)
     {
-        dfm(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe void Destroy(bn* a)
     {
-        dfo(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe void Destroy(bo* a)
     {
-        dfp(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe void Destroy(ei* a)
     {
-        dfw(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe void Destroy(ej* a)
     {
-        dfz(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe void Destroy(eq* a)
     {
-        dgb(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe BASICVARDESC.IVDVariableDescriptionInfo* Dereference(eq* a)
@@ -357,12 +357,12 @@ internal partial class Module1
 
     internal static unsafe void Destroy(bq* a)
     {
-        dgc(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe void Destroy(cd* a)
     {
-        dge(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe BASICVARDESC.IVDVariableDescriptions* Dereference(cd* a)
@@ -377,7 +377,7 @@ internal partial class Module1
 
     internal static unsafe void Destroy(bp* a)
     {
-        dgf(a);
+        ReleasePtr(a);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -419,7 +419,7 @@ internal partial class Module1
 
     internal static unsafe void Destroy(lj* a)
     {
-        dgk(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe BASICVARDESC.IVDCollectionBase* Dereference(lj* a)
@@ -658,7 +658,7 @@ internal partial class Module1
         {
             _com_issue_error(E_POINTER);
         }
-        return ctp(p, 0);
+        return IsNotNull(p, 0);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -797,7 +797,7 @@ internal partial class Module1
     internal static unsafe int Compare(std.cz* a, std.cz* _Right)
     {
         uint rightLength = (uint)(*(int*)((nint)_Right + 16));
-        return dji(a, 0u, (uint)(*(int*)((nint)a + 16)), chc(_Right), rightLength);
+        return dji(a, 0u, (uint)(*(int*)((nint)a + 16)), GetWideData((std.WideString*)_Right), rightLength);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -842,12 +842,12 @@ internal partial class Module1
 
     internal static unsafe void Destroy(ce* a)
     {
-        dmr(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe void Destroy(fr* a)
     {
-        dmt(a);
+        ReleasePtr(a);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -946,7 +946,7 @@ internal partial class Module1
 
     internal static unsafe void Destroy(DsCCommonBusDataMessage* a)
     {
-        cos((di*)a);
+        ReleasePtr((di*)a);
     }
 
     internal static unsafe di* GetMessagePtr(DsCCommonBusDataMessage* a)
@@ -966,7 +966,7 @@ internal partial class Module1
 
     internal static unsafe void Destroy(bw* a)
     {
-        dsi(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe BASICVARDESC.IVDBusConnector* Dereference(bw* a)
@@ -1029,7 +1029,7 @@ internal partial class Module1
 
     internal static unsafe void Destroy(bv* a)
     {
-        duh(a);
+        ReleasePtr(a);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1071,7 +1071,7 @@ internal partial class Module1
 
     internal static unsafe void Destroy(bu* a)
     {
-        dwk(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe BASICVARDESC.IVDBusNetworkNode* GetInterfacePtr(bu* a)
@@ -1154,11 +1154,11 @@ internal partial class Module1
 
     internal static unsafe void Destroy(eb* a)
     {
-        dzg(a);
+        ReleasePtr(a);
     }
 
     internal static unsafe void Destroy(eg* a)
     {
-        dzn(a);
+        ReleasePtr(a);
     }
 }
