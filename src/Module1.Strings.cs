@@ -12,7 +12,33 @@ internal partial class Module1
     internal static unsafe void cgq(ATL.ds* a, ATL.ds* strSrc) { throw new NotImplementedException(); }
     internal static unsafe char* cgs(ATL.ds* a, int nMinBufferLength) { throw new NotImplementedException(); }
     internal static unsafe void cgt(ATL.ds* a, int nNewLength) { throw new NotImplementedException(); }
-    internal static unsafe char* GetWideData(std.WideString* a) { throw new NotImplementedException(); }
+    /// <summary>
+    /// The characters of a wide string: the 16-byte inline buffer while the capacity at offset 20
+    /// is below 8, else the heap buffer whose pointer sits in the first 4 bytes.
+    /// </summary>
+    internal static unsafe char* GetWideData(std.WideString* a)
+    {
+        if (*(uint*)((nint)a + 20) < 8u)
+        {
+            return (char*)a;
+        }
+        return (char*)*(int*)a;
+    }
+
+    /// <summary>
+    /// Frees a heap buffer the wide string owns and leaves it empty in its inline buffer.
+    /// </summary>
+    internal static unsafe void TidyWideString(std.WideString* a)
+    {
+        if (*(uint*)((nint)a + 20) >= 8u)
+        {
+            delete((void*)*(int*)a);
+        }
+        *(int*)((nint)a + 20) = 7;
+        *(int*)((nint)a + 16) = 0;
+        *(char*)a = '\0';
+    }
+
     internal static unsafe char* cdf(dsstl.bf* a, uint nLength, bool bKeepText) { throw new NotImplementedException(); }
     internal static unsafe void cdg(dsstl.bf* a, uint nLength) { throw new NotImplementedException(); }
     internal static unsafe void ReserveWide(std.WideString* a, uint newCapacity) { throw new NotImplementedException(); }
