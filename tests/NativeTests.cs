@@ -2,6 +2,9 @@ using System;
 using System.Runtime.InteropServices;
 using Xunit;
 
+// Tests check that heap blocks were freed, and the heap reuses freed blocks: run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public unsafe class NativeTests
 {
     [Fact]
