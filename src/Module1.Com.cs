@@ -37,20 +37,160 @@ internal partial class Module1
     return ptr;
   }
 
-    internal static unsafe br* dfc(br* a, int p) { throw new NotImplementedException(); }
-    internal static unsafe dj* dff(dj* a, int p) { throw new NotImplementedException(); }
-    internal static unsafe ed* dgu(ed* a, int p) { throw new NotImplementedException(); }
-    internal static unsafe ei* dgv(ei* a, int p) { throw new NotImplementedException(); }
-    internal static unsafe cd* dmq(cd* a, int p) { throw new NotImplementedException(); }
-    internal static unsafe int dnh(br* a, IUnknown* p) { throw new NotImplementedException(); }
-    internal static unsafe int dil(ff* a, CONVERTERMANAGER._IVDImportExportEvents* p) { throw new NotImplementedException(); }
-    internal static unsafe int QueryInterfaceFrom(ImportConverterPtr* ptr, DsCVDImportConverter* p) { throw new NotImplementedException(); }
-    internal static unsafe bool PtrEqualsNull(UnknownObjectPtr* ptr, int @null) { throw new NotImplementedException(); }
-    internal static unsafe bool PtrNotEqualsNull(UnknownObjectPtr* ptr, int @null) { throw new NotImplementedException(); }
-    internal static unsafe bool PtrEqualsNull(ImportExportOptionsPtr* ptr, int @null) { throw new NotImplementedException(); }
-    internal static unsafe bool PtrNotEqualsNull(ImportExportOptionsPtr* ptr, int @null) { throw new NotImplementedException(); }
-    internal static unsafe bool IsNotNull(dc* a, int @null) { throw new NotImplementedException(); }
-    internal static unsafe void bxw(_variant_t* a) { throw new NotImplementedException(); }
-    internal static unsafe void dmc(DsCImportOperationInfo* a) { throw new NotImplementedException(); }
-    internal static unsafe void fio(uint handle) { throw new NotImplementedException(); }
+  /// <summary>
+  /// Copy construction from a raw interface pointer: the wrapper stores it and adds a reference.
+  /// dfc, dff, dgu, dgv and dmq are this for their wrapper types.
+  /// </summary>
+  internal static unsafe T* ConstructFromRaw<T>(T* ptr, int p) where T : unmanaged
+  {
+    *(int*) ptr = p;
+    AddRefItem((ItemPtr*) ptr);
+    return ptr;
+  }
+
+    internal static unsafe br* dfc(br* a, int p)
+    {
+        return ConstructFromRaw(a, p);
+    }
+
+    internal static unsafe dj* dff(dj* a, int p)
+    {
+        return ConstructFromRaw(a, p);
+    }
+
+    internal static unsafe ed* dgu(ed* a, int p)
+    {
+        return ConstructFromRaw(a, p);
+    }
+
+    internal static unsafe ei* dgv(ei* a, int p)
+    {
+        return ConstructFromRaw(a, p);
+    }
+
+    internal static unsafe cd* dmq(cd* a, int p)
+    {
+        return ConstructFromRaw(a, p);
+    }
+
+    /// <summary>
+    /// Queries p for the wrapper's interface, releases what the wrapper held and stores the result,
+    /// which is null when the query fails. A null p cannot be queried and gives E_POINTER.
+    /// </summary>
+    internal static unsafe int dnh(br* a, IUnknown* p)
+    {
+        int result = 0;
+        int hr = E_POINTER;
+        if (p != null)
+        {
+            hr = QueryInterface(p, typeof(BASICVARDESC.IVDVariableDescription).GUID, &result);
+        }
+        ReleasePtr(a);
+        *(int*)a = result;
+        return hr;
+    }
+
+    /// <summary>
+    /// Compares the objects behind the wrapper and p by their IUnknown, which is one pointer per
+    /// object however it is reached: 0 for the same object. An empty side counts as null.
+    /// </summary>
+    internal static unsafe int dil(ff* a, CONVERTERMANAGER._IVDImportExportEvents* p)
+    {
+        return GetIdentity((void*)*(int*)a) - GetIdentity(p);
+    }
+
+    private static unsafe int GetIdentity(void* p)
+    {
+        int unknown = 0;
+        if (p != null)
+        {
+            // The wrapper or caller keeps the object alive, so the query's reference is dropped at once.
+            QueryInterface(p, typeof(IUnknown).GUID, &unknown);
+            Release((void*)unknown);
+        }
+        return unknown;
+    }
+
+  /// <summary>
+  /// Queries the converter for the interface the wrapper holds. No interface type is declared for
+  /// it, so the wrapper type's own id, typeof(ImportConverterPtr).GUID, stands for it.
+  /// </summary>
+  internal static unsafe int QueryInterfaceFrom(ImportConverterPtr* ptr, DsCVDImportConverter* p)
+  {
+    return QueryInterface(p, typeof(ImportConverterPtr).GUID, ptr);
+  }
+
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static unsafe bool PtrNotEqualsNull(UnknownObjectPtr* ptr, int @null)
+  {
+    return !PtrEqualsNull(ptr, @null);
+  }
+
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static unsafe bool PtrEqualsNull(UnknownObjectPtr* ptr, int @null)
+  {
+    if (@null != 0)
+      _com_issue_error(-2147467261);
+    return *(int*) ptr == 0;
+  }
+
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static unsafe bool PtrNotEqualsNull(ImportExportOptionsPtr* ptr, int @null)
+  {
+    return !PtrEqualsNull(ptr, @null);
+  }
+
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static unsafe bool PtrEqualsNull(ImportExportOptionsPtr* ptr, int @null)
+  {
+    if (@null != 0)
+      _com_issue_error(-2147467261);
+    return *(int*) ptr == 0;
+  }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNotNull(dc* a, int @null)
+    {
+        return !IsNull(a, @null);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsNull(dc* a, int @null)
+    {
+        if (@null != 0)
+        {
+            _com_issue_error(E_POINTER);
+        }
+        return *(int*)a == 0;
+    }
+
+    internal static unsafe void bxw(_variant_t* a)
+    {
+        int hr = VariantClear((tagVARIANT*)a);
+        if (hr < 0)
+        {
+            _com_issue_error(hr);
+        }
+    }
+
+    /// <summary>
+    /// Destroys the members in the reverse of their order: the second descriptions, the second
+    /// text, the import options, the first descriptions and the first text.
+    /// </summary>
+    internal static unsafe void dmc(DsCImportOperationInfo* a)
+    {
+        Destroy(GetSecondDescriptions(a));
+        TidyWideString((std.WideString*)GetSecondText(a));
+        Destroy(GetImportOptions(a));
+        Destroy(GetFirstDescriptions(a));
+        TidyWideString((std.WideString*)GetFirstText(a));
+    }
+
+    /// <summary>
+    /// The version info's handle is a native heap block that it owns.
+    /// </summary>
+    internal static unsafe void fio(uint handle)
+    {
+        free((void*)handle);
+    }
 }

@@ -1,6 +1,8 @@
 // Stand-in for the COM object runtime. An object is a native-heap block: its reference count at
 // offset 0, the number of interface ids it answers at 4, and those ids (16 bytes each) from 8.
 // An interface type's id is typeof(T).GUID; every object also answers IUnknown. No vtables.
+// A tear-off is a second pointer to an object: its own block and count, -1 at offset 4 and the
+// object, on which it holds a reference, at 8; it answers queries as the object does.
 using System;
 
 internal partial class Module1
@@ -17,6 +19,16 @@ internal partial class Module1
         return (IUnknown*)block;
     }
 
+    internal static unsafe IUnknown* CreateTearOff(IUnknown* owner)
+    {
+        byte* block = (byte*)@new(12);
+        *(int*)block = 1;
+        *(int*)(block + 4) = -1;
+        *(int*)(block + 8) = (int)owner;
+        AddRef(owner);
+        return (IUnknown*)block;
+    }
+
     internal static unsafe uint AddRef(void* unknown)
     {
         return (uint)++*(int*)unknown;
@@ -30,6 +42,10 @@ internal partial class Module1
         int count = --*(int*)unknown;
         if (count == 0)
         {
+            if (*(int*)((byte*)unknown + 4) == -1)
+            {
+                Release((void*)*(int*)((byte*)unknown + 8));
+            }
             delete(unknown);
         }
         return (uint)count;
@@ -41,6 +57,10 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int QueryInterface(void* unknown, Guid iid, void* ppv)
     {
+        if (*(int*)((byte*)unknown + 4) == -1)
+        {
+            return QueryInterface((void*)*(int*)((byte*)unknown + 8), iid, ppv);
+        }
         bool answers = iid == typeof(IUnknown).GUID;
         for (int i = 0; !answers && i < *(int*)((byte*)unknown + 4); i++)
         {
