@@ -76,7 +76,7 @@ internal partial class Module1
 
     // A CString's characters sit in a heap block after two ints, the length and the capacity (both
     // in characters, the terminator not counted); the CString holds a pointer to the characters.
-    // Its 8 zeroed bytes (a null pointer) are an empty string without a block.
+    // A zeroed 4-byte slot (a null pointer) is an empty string without a block.
 
     internal static unsafe void cgo(ATL.ds* a, char* pch, int nLength, ATL.IAtlStringMgr* pStringMgr)
     {

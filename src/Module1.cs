@@ -227,7 +227,7 @@ internal partial class Module1
 
     internal static unsafe int ReverseFind(ATL.bl* a, [MarshalAs(UnmanagedType.U2)] char ch)
     {
-        char* buffer = *(char**)a;
+        char* buffer = (char*)*(int*)a;
         // Returns the index of the last occurrence of ch, or -1 when ch does not occur. The search
         // stops at the first null, so characters after an embedded null are never found.
         char* found = wcsrchr(buffer, ch);
@@ -268,12 +268,12 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDVariableDescription* GetInterfacePtr(br* a)
     {
-        return *(BASICVARDESC.IVDVariableDescription**)a;
+        return (BASICVARDESC.IVDVariableDescription*)*(int*)a;
     }
 
     internal static unsafe BASICVARDESC.IVDVariableDescription* Dereference(br* a)
     {
-        BASICVARDESC.IVDVariableDescription* pointer = *(BASICVARDESC.IVDVariableDescription**)a;
+        BASICVARDESC.IVDVariableDescription* pointer = (BASICVARDESC.IVDVariableDescription*)*(int*)a;
         // Raises E_POINTER instead of returning null, so callers can call through the result
         // without checking it. Use GetInterfacePtr where null is an acceptable answer.
         if (pointer == null)
@@ -301,7 +301,7 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDMetaInformation* Dereference(ed* a)
     {
-        BASICVARDESC.IVDMetaInformation* pointer = *(BASICVARDESC.IVDMetaInformation**)a;
+        BASICVARDESC.IVDMetaInformation* pointer = (BASICVARDESC.IVDMetaInformation*)*(int*)a;
         if (pointer == null)
         {
             _com_issue_error(E_POINTER);
@@ -347,7 +347,7 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDVariableDescriptionInfo* Dereference(eq* a)
     {
-        BASICVARDESC.IVDVariableDescriptionInfo* pointer = *(BASICVARDESC.IVDVariableDescriptionInfo**)a;
+        BASICVARDESC.IVDVariableDescriptionInfo* pointer = (BASICVARDESC.IVDVariableDescriptionInfo*)*(int*)a;
         if (pointer == null)
         {
             _com_issue_error(E_POINTER);
@@ -367,7 +367,7 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDVariableDescriptions* Dereference(cd* a)
     {
-        BASICVARDESC.IVDVariableDescriptions* pointer = *(BASICVARDESC.IVDVariableDescriptions**)a;
+        BASICVARDESC.IVDVariableDescriptions* pointer = (BASICVARDESC.IVDVariableDescriptions*)*(int*)a;
         if (pointer == null)
         {
             _com_issue_error(E_POINTER);
@@ -388,7 +388,7 @@ internal partial class Module1
 
     internal static unsafe CONVERTERMANAGER._IVDImportExportEvents* Dereference(ff* a)
     {
-        CONVERTERMANAGER._IVDImportExportEvents* pointer = *(CONVERTERMANAGER._IVDImportExportEvents**)a;
+        CONVERTERMANAGER._IVDImportExportEvents* pointer = (CONVERTERMANAGER._IVDImportExportEvents*)*(int*)a;
         if (pointer == null)
         {
             _com_issue_error(E_POINTER);
@@ -398,12 +398,12 @@ internal partial class Module1
 
     internal static unsafe BusConverter.IVDBusImportOptions* GetInterfacePtr(fr* a)
     {
-        return *(BusConverter.IVDBusImportOptions**)a;
+        return (BusConverter.IVDBusImportOptions*)*(int*)a;
     }
 
     internal static unsafe BusConverter.IVDBusImportOptions* Dereference(fr* a)
     {
-        BusConverter.IVDBusImportOptions* pointer = *(BusConverter.IVDBusImportOptions**)a;
+        BusConverter.IVDBusImportOptions* pointer = (BusConverter.IVDBusImportOptions*)*(int*)a;
         if (pointer == null)
         {
             _com_issue_error(E_POINTER);
@@ -424,7 +424,7 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDCollectionBase* Dereference(lj* a)
     {
-        BASICVARDESC.IVDCollectionBase* pointer = *(BASICVARDESC.IVDCollectionBase**)a;
+        BASICVARDESC.IVDCollectionBase* pointer = (BASICVARDESC.IVDCollectionBase*)*(int*)a;
         if (pointer == null)
         {
             _com_issue_error(E_POINTER);
@@ -540,7 +540,7 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDMetaInformations* Dereference(ee* a)
     {
-        BASICVARDESC.IVDMetaInformations* pointer = *(BASICVARDESC.IVDMetaInformations**)a;
+        BASICVARDESC.IVDMetaInformations* pointer = (BASICVARDESC.IVDMetaInformations*)*(int*)a;
         if (pointer == null)
         {
             _com_issue_error(E_POINTER);
@@ -561,12 +561,12 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDRelatedFile* GetInterfacePtr(ei* a)
     {
-        return *(BASICVARDESC.IVDRelatedFile**)a;
+        return (BASICVARDESC.IVDRelatedFile*)*(int*)a;
     }
 
     internal static unsafe BASICVARDESC.IVDRelatedFile* Dereference(ei* a)
     {
-        BASICVARDESC.IVDRelatedFile* pointer = *(BASICVARDESC.IVDRelatedFile**)a;
+        BASICVARDESC.IVDRelatedFile* pointer = (BASICVARDESC.IVDRelatedFile*)*(int*)a;
         if (pointer == null)
         {
             _com_issue_error(E_POINTER);
@@ -576,7 +576,7 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDRelatedFiles* Dereference(ej* a)
     {
-        BASICVARDESC.IVDRelatedFiles* pointer = *(BASICVARDESC.IVDRelatedFiles**)a;
+        BASICVARDESC.IVDRelatedFiles* pointer = (BASICVARDESC.IVDRelatedFiles*)*(int*)a;
         if (pointer == null)
         {
             _com_issue_error(E_POINTER);
@@ -592,7 +592,7 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDBusCluster* GetInterfacePtr(bs* a)
     {
-        return *(BASICVARDESC.IVDBusCluster**)a;
+        return (BASICVARDESC.IVDBusCluster*)*(int*)a;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -618,7 +618,7 @@ internal partial class Module1
     {
         // Pointer identity is checked first as a fast path. Only when the pointers differ does dil
         // decide, and a return of 0 from it counts as the same object.
-        if (*(CONVERTERMANAGER._IVDImportExportEvents**)a == p)
+        if ((CONVERTERMANAGER._IVDImportExportEvents*)*(int*)a == p)
         {
             return true;
         }
@@ -893,7 +893,7 @@ internal partial class Module1
 
     internal static unsafe CONVERTERMANAGER.IVDImportExportOptions* Dereference(ce* a)
     {
-        CONVERTERMANAGER.IVDImportExportOptions* pointer = *(CONVERTERMANAGER.IVDImportExportOptions**)a;
+        CONVERTERMANAGER.IVDImportExportOptions* pointer = (CONVERTERMANAGER.IVDImportExportOptions*)*(int*)a;
         if (pointer == null)
         {
             _com_issue_error(E_POINTER);
@@ -956,7 +956,7 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDBusController* Dereference(bv* a)
     {
-        BASICVARDESC.IVDBusController* pointer = *(BASICVARDESC.IVDBusController**)a;
+        BASICVARDESC.IVDBusController* pointer = (BASICVARDESC.IVDBusController*)*(int*)a;
         if (pointer == null)
         {
             _com_issue_error(E_POINTER);
@@ -971,7 +971,7 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDBusConnector* Dereference(bw* a)
     {
-        BASICVARDESC.IVDBusConnector* pointer = *(BASICVARDESC.IVDBusConnector**)a;
+        BASICVARDESC.IVDBusConnector* pointer = (BASICVARDESC.IVDBusConnector*)*(int*)a;
         if (pointer == null)
         {
             _com_issue_error(E_POINTER);
@@ -981,7 +981,7 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDBusConnector* GetInterfacePtr(bw* a)
     {
-        return *(BASICVARDESC.IVDBusConnector**)a;
+        return (BASICVARDESC.IVDBusConnector*)*(int*)a;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1019,7 +1019,7 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDBusNetworkNode* Dereference(bu* a)
     {
-        BASICVARDESC.IVDBusNetworkNode* pointer = *(BASICVARDESC.IVDBusNetworkNode**)a;
+        BASICVARDESC.IVDBusNetworkNode* pointer = (BASICVARDESC.IVDBusNetworkNode*)*(int*)a;
         if (pointer == null)
         {
             _com_issue_error(E_POINTER);
@@ -1040,7 +1040,7 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDBusController* GetInterfacePtr(bv* a)
     {
-        return *(BASICVARDESC.IVDBusController**)a;
+        return (BASICVARDESC.IVDBusController*)*(int*)a;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1076,7 +1076,7 @@ internal partial class Module1
 
     internal static unsafe BASICVARDESC.IVDBusNetworkNode* GetInterfacePtr(bu* a)
     {
-        return *(BASICVARDESC.IVDBusNetworkNode**)a;
+        return (BASICVARDESC.IVDBusNetworkNode*)*(int*)a;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]

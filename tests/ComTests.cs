@@ -8,7 +8,7 @@ public unsafe class ComTests
     const int E_POINTER = -2147467261;
 
     static void Raises(int hr, Action f) => Assert.Equal(hr, Assert.Throws<COMException>(f).HResult);
-    static void* Wrapper(void* p = null) { int* w = (int*)Module1.@new(8); *w = (int)p; return w; }
+    static void* Wrapper(void* p = null) { int* w = (int*)Module1.@new(4); *w = (int)p; return w; }
     static int Count(void* o) => *(int*)o;
     static byte* Variant(VarEnum vt, void* value)
     {
@@ -41,6 +41,17 @@ public unsafe class ComTests
         Raises(E_POINTER, () => Module1.DereferencePtr((TypedefPtr*)Wrapper()));
         Assert.True(Module1.Dereference((br*)Wrapper(o)) == o);
         Assert.True(Module1.DereferencePtr((TypedefPtr*)Wrapper(o)) == o);
+    }
+
+    [Fact]
+    public void TheDescriptionsSlotIsReadApartFromTheOptionsBesideIt()
+    {
+        byte* info = (byte*)Module1.@new(68);
+        IUnknown* descriptions = Module1.CreateComObject();
+        *(int*)(info + 32) = (int)Module1.CreateComObject();
+        Raises(E_POINTER, () => Module1.Dereference(Module1.GetFirstDescriptions((DsCImportOperationInfo*)info)));
+        *(int*)(info + 28) = (int)descriptions;
+        Assert.True(Module1.Dereference(Module1.GetFirstDescriptions((DsCImportOperationInfo*)info)) == descriptions);
     }
 
     [Fact]

@@ -26,14 +26,14 @@ public unsafe class TextTests
 
     private static string Wide(void* s) => new string(Module1.GetWideData((std.WideString*)s), 0, *(int*)((byte*)s + 16));
 
-    private static ATL.bl* CString(string s)
+    private static ATL.bl* CString(string s, ATL.bl* p = null)
     {
-        ATL.bl* p = (ATL.bl*)New(8);
+        p = p != null ? p : (ATL.bl*)New(4);
         fixed (char* c = s) Module1.ConstructString(p, c, s.Length, null);
         return p;
     }
 
-    private static string CStr(ATL.bl* s) => new string(*(char**)s);
+    private static string CStr(ATL.bl* s) => new string((char*)*(int*)s);
 
     private static std.NarrowString* Narrow(string s) => Module1.ConstructString((std.NarrowString*)New(24), Ansi(s), (uint)s.Length);
 
@@ -87,7 +87,8 @@ public unsafe class TextTests
     public void CStringsAreBuiltAssignedCopiedAndSearched()
     {
         ATL.bl* a = CString("a.b.c");
-        ATL.bl* b = CString("x");
+        ATL.bl* b = CString("x", (ATL.bl*)New(8));
+        CString("y", (ATL.bl*)((byte*)b + 4));
         Assert.Equal("a.b.c", CStr(Module1.Assign(b, a)));
         Assert.Equal(3, Module1.ReverseFind(b, '.'));
         Assert.Equal(-1, Module1.ReverseFind(b, 'z'));
