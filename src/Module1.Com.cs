@@ -75,12 +75,12 @@ internal partial class Module1
 
     /// <summary>
     /// Queries p for the wrapper's interface, releases what the wrapper held and stores the result,
-    /// which is null when the query fails. A null p cannot be queried and gives E_POINTER.
+    /// which is null when the query fails. A null p answers E_NOINTERFACE, as a failed query does.
     /// </summary>
     internal static unsafe int dnh(br* a, IUnknown* p)
     {
         int result = 0;
-        int hr = E_POINTER;
+        int hr = E_NOINTERFACE;
         if (p != null)
         {
             hr = QueryInterface(p, typeof(BASICVARDESC.IVDVariableDescription).GUID, &result);
@@ -113,11 +113,12 @@ internal partial class Module1
 
   /// <summary>
   /// Queries the converter for the interface the wrapper holds. No interface type is declared for
-  /// it, so the wrapper type's own id, typeof(ImportConverterPtr).GUID, stands for it.
+  /// it, so the wrapper type's own id, typeof(ImportConverterPtr).GUID, stands for it. A null
+  /// converter leaves the wrapper null and answers E_NOINTERFACE.
   /// </summary>
   internal static unsafe int QueryInterfaceFrom(ImportConverterPtr* ptr, DsCVDImportConverter* p)
   {
-    return QueryInterface(p, typeof(ImportConverterPtr).GUID, ptr);
+    return p == null ? E_NOINTERFACE : QueryInterface(p, typeof(ImportConverterPtr).GUID, ptr);
   }
 
   [return: MarshalAs(UnmanagedType.U1)]

@@ -16,7 +16,8 @@ internal partial class Module1
   /// </summary>
   internal static unsafe boost.WideRegex* AssignRegexRange(boost.WideRegex* regex, char* first, char* last, uint flags)
   {
-    Regex compiled = new Regex("\\A(?:" + new string(first, 0, (int) (last - first)) + ")\\z");
+    // The pattern is compiled on its own first, so that one that is bad alone can't pass once wrapped.
+    Regex compiled = new Regex("\\A(?:" + new Regex(new string(first, 0, (int) (last - first))) + ")\\z");
     int* block = (int*) @new(4U);
     *block = 1;
     s_regexes[(int) block] = compiled;

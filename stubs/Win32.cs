@@ -1,9 +1,11 @@
 // Stand-in for Win32: modules whose string tables are laid out as Win32 lays them out (resource
 // type 6, block id / 16 + 1 holding 16 strings, each a 16-bit count and that many UTF-16 units,
 // one block per language), the resource lookup and loading, the list of loaded modules, and the
-// code-page conversions, where every code page maps one byte to one UTF-16 unit.
+// code-page conversions, handed to System.Text.Encoding for the code page given; code page 0
+// (CP_ACP) maps one byte to one UTF-16 unit.
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 
 internal partial class Module1
 {
@@ -66,11 +68,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The resource of that type and name in exactly that language; null if none.
+    /// The resource of that type and name in exactly that language, or in any language for language
+    /// 0 (LANG_NEUTRAL, as FindResourceW passes it); null if none.
     /// </summary>
     internal static unsafe HRSRC__* FindResourceExW(HINSTANCE__* hModule, ushort type, ushort name, ushort wLanguage)
     {
-        return FindResourceIn(hModule, type, name, wLanguage);
+        return FindResourceIn(hModule, type, name, wLanguage == 0 ? -1 : wLanguage);
     }
 
     private static unsafe HRSRC__* FindResourceIn(HINSTANCE__* hModule, ushort type, ushort name, int language)
@@ -101,6 +104,12 @@ internal partial class Module1
         return *(uint*)hResInfo;
     }
 
+    private static Encoding CodePage(uint codePage)
+    {
+        Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        return codePage == 0 ? Encoding.Latin1 : Encoding.GetEncoding((int)codePage);
+    }
+
     /// <summary>
     /// Converts srcLength bytes (-1: up to and with the terminator) into UTF-16 units; with a
     /// destLength of 0 only the count is returned, and 0 when the destination is too small.
@@ -111,25 +120,23 @@ internal partial class Module1
         {
             srcLength = (int)strlen(src) + 1;
         }
+        Encoding encoding = CodePage(codePage);
+        int count = encoding.GetCharCount((byte*)src, srcLength);
         if (destLength == 0)
         {
-            return srcLength;
+            return count;
         }
-        if (destLength < srcLength)
+        if (destLength < count)
         {
             return 0;
         }
-        for (int i = 0; i < srcLength; i++)
-        {
-            dest[i] = (char)(byte)src[i];
-        }
-        return srcLength;
+        return encoding.GetChars((byte*)src, srcLength, dest, destLength);
     }
 
     /// <summary>
-    /// Converts srcLength UTF-16 units (-1: up to and with the terminator) into bytes, a unit above
-    /// 255 becoming '?'; with a destLength of 0 only the count is returned, and 0 when the
-    /// destination is too small.
+    /// Converts srcLength UTF-16 units (-1: up to and with the terminator) into bytes, a unit the
+    /// code page lacks becoming '?' (code page 0: above 255); with a destLength of 0 only the count
+    /// is returned, and 0 when the destination is too small.
     /// </summary>
     internal static unsafe int WideCharToMultiByte(uint codePage, uint flags, char* src, int srcLength, sbyte* dest, int destLength, sbyte* defaultChar, int* usedDefaultChar)
     {
@@ -137,18 +144,16 @@ internal partial class Module1
         {
             srcLength = (int)wcslen(src) + 1;
         }
+        Encoding encoding = CodePage(codePage);
+        int count = encoding.GetByteCount(src, srcLength);
         if (destLength == 0)
         {
-            return srcLength;
+            return count;
         }
-        if (destLength < srcLength)
+        if (destLength < count)
         {
             return 0;
         }
-        for (int i = 0; i < srcLength; i++)
-        {
-            dest[i] = (sbyte)(src[i] < 256 ? src[i] : '?');
-        }
-        return srcLength;
+        return encoding.GetBytes(src, srcLength, (byte*)dest, destLength);
     }
 }

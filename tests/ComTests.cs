@@ -84,7 +84,7 @@ public unsafe class ComTests
     }
 
     [Fact]
-    public void AssignFromUnknownTakesTheInterfaceOrNullAndRaisesOtherFailures()
+    public void AssignFromUnknownTakesTheInterfaceOrNull()
     {
         IUnknown* old = Module1.CreateComObject(), other = Module1.CreateComObject();
         IUnknown* answers = Module1.CreateComObject(typeof(BASICVARDESC.IVDVariableDescription).GUID);
@@ -100,7 +100,7 @@ public unsafe class ComTests
         Assert.Equal(1, Count(other));
 
         Module1.AssignFromUnknown(w, answers);
-        Raises(E_POINTER, () => Module1.AssignFromUnknown(w, null));
+        Module1.AssignFromUnknown(w, null);
         Assert.Equal(0, *(int*)w);
         Assert.Equal(1, Count(answers));
     }
@@ -126,6 +126,9 @@ public unsafe class ComTests
         Assert.True(*(int*)ptr == (int)converter);
         Assert.Equal(2, Count(converter));
         Module1.ConstructPtr(ptr, (DsCVDImportConverter*)Module1.CreateComObject());
+        Assert.Equal(0, *(int*)ptr);
+        *(int*)ptr = 1;
+        Module1.ConstructPtr(ptr, null);
         Assert.Equal(0, *(int*)ptr);
     }
 

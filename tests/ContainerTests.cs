@@ -206,6 +206,8 @@ public unsafe class ContainerTests
         Assert.False(M.RegexMatch(W("abc"), m, regex, 0));
         Assert.False(M.IsAllocated(sub));
         Assert.Equal(0, At(m, 0));
+        Assert.ThrowsAny<ArgumentException>(() => M.AssignRegex(regex, W("a)|(b"), 0));
+        Assert.False(M.RegexMatch(W("abc"), m, regex, 0));
     }
 
     [Fact]
