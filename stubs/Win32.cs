@@ -106,8 +106,8 @@ internal partial class Module1
 
     private static Encoding CodePage(uint codePage)
     {
-        Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-        return codePage == 0 ? Encoding.Latin1 : Encoding.GetEncoding((int)codePage);
+        // The code-page provider serves the Windows code pages; the runtime's own serve the rest.
+        return codePage == 0 ? Encoding.Latin1 : CodePagesEncodingProvider.Instance.GetEncoding((int)codePage) ?? Encoding.GetEncoding((int)codePage);
     }
 
     /// <summary>
