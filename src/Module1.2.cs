@@ -611,7 +611,7 @@ internal partial class Module1
   internal static unsafe int Overflow(std.StringBuffer* buffer, int _Meta)
   {
     std.StreamBufferBase* baseBuffer = (std.StreamBufferBase*) buffer;
-    // When the append flag (bit 8) is set and the put pointer has moved past the recorded
+    // When the append flag (bit 8) is set and the put pointer is behind the recorded
     // high-water mark at offset 60, writing resumes at that mark, so new characters land after
     // everything written so far.
     if ((*(int*) ((byte*) buffer + 64) & 8) != 0 && PutPointer(baseBuffer) != null && !((uint) PutPointer(baseBuffer) >= (uint) *(int*) ((byte*) buffer + 60)))

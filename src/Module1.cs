@@ -1137,7 +1137,7 @@ internal partial class Module1
                 tolerance = 1.1920928955078125e-07;
             }
             // The tolerance is absolute, not relative, so large magnitudes almost never compare
-            // equal unless they are bit-identical. For example, 1e10 and 1e10 + 1 give 1 under
+            // equal unless they are bit-identical. For example, 1e10 and 1e10 + 1 give -1 under
             // both tolerances.
             if (fabs(difference) < tolerance)
             {
