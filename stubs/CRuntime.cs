@@ -117,7 +117,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Lowers the string in place; EINVAL when it is null or its terminator lies beyond size.
+    /// Lowers the string in place as the "C" locale does, A to Z only; EINVAL when it is null or its
+    /// terminator lies beyond size.
     /// </summary>
     internal static unsafe int _wcslwr_s(char* str, uint size)
     {
@@ -140,7 +141,7 @@ internal partial class Module1
         }
         for (uint i = 0; i < length; i++)
         {
-            str[i] = char.ToLowerInvariant(str[i]);
+            str[i] = str[i] >= 'A' && str[i] <= 'Z' ? (char)(str[i] + 32) : str[i];
         }
         return 0;
     }

@@ -1,7 +1,8 @@
 // Stand-in for the regex engine: compiling a wide pattern into a regex's shared block and matching
 // a whole range against it. The matching is handed to System.Text.RegularExpressions; a managed
 // regex can't live in native memory, so it is kept in a table under its shared block's address.
-// The syntax and match flags are not read: no caller in the module chooses any.
+// The syntax and match flags are not read: no caller in the module chooses any, so the engine's
+// defaults hold: '.' matches a newline, and ^ and $ match at the ends of each line too.
 using System.Collections.Concurrent;
 using System.Text.RegularExpressions;
 
@@ -17,7 +18,7 @@ internal partial class Module1
   internal static unsafe boost.WideRegex* AssignRegexRange(boost.WideRegex* regex, char* first, char* last, uint flags)
   {
     // The pattern is compiled on its own first, so that one that is bad alone can't pass once wrapped.
-    Regex compiled = new Regex("\\A(?:" + new Regex(new string(first, 0, (int) (last - first))) + ")\\z");
+    Regex compiled = new Regex("\\A(?:" + new Regex(new string(first, 0, (int) (last - first))) + ")\\z", RegexOptions.Singleline | RegexOptions.Multiline);
     int* block = (int*) @new(4U);
     *block = 1;
     s_regexes[(int) block] = compiled;

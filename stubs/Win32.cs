@@ -60,7 +60,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The first resource of that type and name in the module, in any language; null if none.
+    /// The resource of that type and name in the module: the neutral one (language 0) if there is
+    /// one, else the first in any language; null if none.
     /// </summary>
     internal static unsafe HRSRC__* FindResourceW(HINSTANCE__* hModule, ushort name, ushort type)
     {
@@ -68,8 +69,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The resource of that type and name in exactly that language, or in any language for language
-    /// 0 (LANG_NEUTRAL, as FindResourceW passes it); null if none.
+    /// The resource of that type and name in exactly that language, or as FindResourceW finds it for
+    /// language 0 (LANG_NEUTRAL); null if none.
     /// </summary>
     internal static unsafe HRSRC__* FindResourceExW(HINSTANCE__* hModule, ushort type, ushort name, ushort wLanguage)
     {
@@ -78,17 +79,23 @@ internal partial class Module1
 
     private static unsafe HRSRC__* FindResourceIn(HINSTANCE__* hModule, ushort type, ushort name, int language)
     {
+        HRSRC__* first = null;
         lock (s_resources)
         {
             foreach (var r in s_resources)
             {
                 if (r.Module == (nint)hModule && r.Type == type && r.Name == name && (language < 0 || r.Language == language))
                 {
-                    return (HRSRC__*)r.Resource;
+                    // Any language (-1) still takes the neutral block before one loaded ahead of it.
+                    if (language >= 0 || r.Language == 0)
+                    {
+                        return (HRSRC__*)r.Resource;
+                    }
+                    first = first != null ? first : (HRSRC__*)r.Resource;
                 }
             }
         }
-        return null;
+        return first;
     }
 
     /// <summary>

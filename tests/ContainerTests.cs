@@ -208,6 +208,8 @@ public unsafe class ContainerTests
         Assert.Equal(0, At(m, 0));
         Assert.ThrowsAny<ArgumentException>(() => M.AssignRegex(regex, W("a)|(b"), 0));
         Assert.False(M.RegexMatch(W("abc"), m, regex, 0));
+        M.AssignRegex(regex, W("a.^b"), 0);
+        Assert.True(M.RegexMatch(W("a\nb"), m, regex, 0));
     }
 
     [Fact]

@@ -4,9 +4,9 @@ using Xunit;
 
 public unsafe class TextTests
 {
-    // No other test uses these ids. Block 251 (ids 4000-4015) is in languages 0 and 0x407, block 263 only in 0x409.
+    // No other test uses these ids. Block 251 (ids 4000-4015) is in languages 0x407 and then 0, block 263 only in 0x409.
     private static readonly HINSTANCE__* Mod = Module1.LoadStringModule(
-        (0, 4001, "Neutral"), (0, 4003, "Third string, longer"), (0x407, 4001, "Deutsch"), (0, 4101, "Progress"), (0x409, 4201, "English"));
+        (0x407, 4001, "Deutsch"), (0, 4001, "Neutral"), (0, 4003, "Third string, longer"), (0, 4101, "Progress"), (0x409, 4201, "English"));
 
     private static byte* New(uint n) => (byte*)Module1.@new(n);
 
@@ -122,6 +122,9 @@ public unsafe class TextTests
         Assert.Equal("Neutral", Wide(t));
         Module1.SetAnsiText(t, Ansi("\u00e9t\u00e9"), 3);
         Assert.Equal("\u00e9t\u00e9", Wide(t));
+        dsstl.bf* upper = Text("\u00c9T\u00c9");
+        Module1.MakeLower(upper);
+        Assert.Equal("\u00c9t\u00c9", Wide(upper));
         Assert.Equal(unchecked((sbyte)0xE9), *Module1.ToAnsi((dsstl.UnicodeString*)t));
         Assert.Equal(new byte[] { 0xC3, 0xA9, 0x74, 0xC3, 0xA9, 0 }, new Span<byte>(Module1.ToMultiByte((dsstl.UnicodeString*)t, 65001), 6).ToArray());
         Assert.Equal(0, *Module1.ToAnsi((dsstl.UnicodeString*)New(28)));
