@@ -142,8 +142,8 @@ internal partial class Module1
 
     /// <summary>
     /// Converts srcLength UTF-16 units (-1: up to and with the terminator) into bytes, a unit the
-    /// code page lacks becoming '?' (code page 0: above 255); with a destLength of 0 only the count
-    /// is returned, and 0 when the destination is too small.
+    /// code page lacks (code page 0: above 255) becoming its best fit, as Win32 does, or '?'; with a
+    /// destLength of 0 only the count is returned, and 0 when the destination is too small.
     /// </summary>
     internal static unsafe int WideCharToMultiByte(uint codePage, uint flags, char* src, int srcLength, sbyte* dest, int destLength, sbyte* defaultChar, int* usedDefaultChar)
     {
