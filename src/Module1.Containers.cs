@@ -6,8 +6,8 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool dgg(fe* a, fe* iCmp)
     {
-        // Same rule as AreEqual(lr*): the position at offset 8 and the byte at offset 12 decide.
-        return *(int*)((nint)a + 8) == *(int*)((nint)iCmp + 8) && *(byte*)((nint)a + 12) == *(byte*)((nint)iCmp + 12);
+        // The same kind of iterator as lr: the position at offset 8 and the byte at offset 12 decide.
+        return AreEqual((lr*)a, (lr*)iCmp);
     }
 
   /// <summary>
