@@ -131,7 +131,7 @@ internal partial class Module1
   internal static unsafe bool PtrEqualsNull(UnknownObjectPtr* ptr, int @null)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return *(int*) ptr == 0;
   }
 
@@ -145,7 +145,7 @@ internal partial class Module1
   internal static unsafe bool PtrEqualsNull(ImportExportOptionsPtr* ptr, int @null)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return *(int*) ptr == 0;
   }
 

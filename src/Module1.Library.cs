@@ -9,7 +9,7 @@ internal partial class Module1
   {
     // Only a literal 0 may be compared with the pointer. Any other value raises an error.
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return PtrNotEqualsNull(p, 0);
   }
 
@@ -23,7 +23,7 @@ internal partial class Module1
     // A null interface raises an error instead of being returned.
     uint pointer = (uint) *(int*) ptr;
     if (pointer == 0U)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return (BASICVARDESC.IVDInternalCalculator*) pointer;
   }
 
@@ -31,7 +31,7 @@ internal partial class Module1
   {
     uint pointer = (uint) *(int*) ptr;
     if (pointer == 0U)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return (BASICVARDESC.IVDTypedefs*) pointer;
   }
 
@@ -93,7 +93,7 @@ internal partial class Module1
   {
     uint pointer = (uint) *(int*) ptr;
     if (pointer == 0U)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return (BASICVARDESC.IVDBusSignal*) pointer;
   }
 
@@ -130,7 +130,7 @@ internal partial class Module1
   {
     uint pointer = (uint) *(int*) ptr;
     if (pointer == 0U)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return (BASICVARDESC.IVDVariables*) pointer;
   }
 
@@ -138,7 +138,7 @@ internal partial class Module1
   {
     uint pointer = (uint) *(int*) ptr;
     if (pointer == 0U)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return (BASICVARDESC.IVDVariableLimitInfo*) pointer;
   }
 
@@ -146,7 +146,7 @@ internal partial class Module1
   {
     uint pointer = (uint) *(int*) ptr;
     if (pointer == 0U)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return (BASICVARDESC.IVDVariableAddressInfo*) pointer;
   }
 
@@ -154,7 +154,7 @@ internal partial class Module1
   {
     uint pointer = (uint) *(int*) ptr;
     if (pointer == 0U)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return (BASICVARDESC.IVDVariableDisplay*) pointer;
   }
 
@@ -181,7 +181,7 @@ internal partial class Module1
   {
     uint pointer = (uint) *(int*) ptr;
     if (pointer == 0U)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return (BASICVARDESC.IVDMeasurement*) pointer;
   }
 
@@ -269,7 +269,7 @@ internal partial class Module1
   internal static unsafe bool NullNotEqualsPtr(int @null, MeasurementPtr* p)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return PtrNotEqualsNull(p, 0);
   }
 
@@ -277,7 +277,7 @@ internal partial class Module1
   internal static unsafe bool NullNotEqualsPtr(int @null, BusSignalPtr* p)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return PtrNotEqualsNull(p, 0);
   }
 
@@ -313,7 +313,7 @@ internal partial class Module1
   internal static unsafe bool PtrEqualsNull(MeasurementPtr* ptr, int @null)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return *(int*) ptr == 0;
   }
 
@@ -321,7 +321,7 @@ internal partial class Module1
   internal static unsafe bool PtrEqualsNull(BusSignalPtr* ptr, int @null)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return *(int*) ptr == 0;
   }
 
@@ -329,7 +329,7 @@ internal partial class Module1
   internal static unsafe bool NullNotEqualsPtr(int @null, VariablePtr* p)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return PtrNotEqualsNull(p, 0);
   }
 
@@ -370,7 +370,7 @@ internal partial class Module1
   {
     uint pointer = (uint) *(int*) ptr;
     if (pointer == 0U)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return (BASICVARDESC.IVDVariable*) pointer;
   }
 
@@ -384,7 +384,7 @@ internal partial class Module1
   {
     uint pointer = (uint) *(int*) ptr;
     if (pointer == 0U)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return (BASICVARDESC.IVDTypedef*) pointer;
   }
 
@@ -398,7 +398,7 @@ internal partial class Module1
   internal static unsafe bool PtrEqualsNull(VariablesPtr* ptr, int @null)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return *(int*) ptr == 0;
   }
 
@@ -406,7 +406,7 @@ internal partial class Module1
   internal static unsafe bool PtrEqualsNull(VariablePtr* ptr, int @null)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return *(int*) ptr == 0;
   }
 
@@ -414,7 +414,7 @@ internal partial class Module1
   internal static unsafe bool PtrEqualsNull(TypedefPtr* ptr, int @null)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return *(int*) ptr == 0;
   }
 
@@ -427,7 +427,7 @@ internal partial class Module1
   internal static unsafe bool NullEqualsPtr(int @null, TypedefPtr* p)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return *(int*) p == 0;
   }
 
@@ -435,7 +435,7 @@ internal partial class Module1
   internal static unsafe bool NullNotEqualsPtr(int @null, TypedefPtr* p)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return PtrNotEqualsNull(p, 0);
   }
 
@@ -449,7 +449,7 @@ internal partial class Module1
   internal static unsafe bool PtrEqualsNull(TypedefsPtr* ptr, int @null)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return *(int*) ptr == 0;
   }
 
@@ -594,7 +594,7 @@ internal partial class Module1
   {
     uint pointer = (uint) *(int*) ptr;
     if (pointer == 0U)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return (BASICVARDESC.IVDDatabaseOptions*) pointer;
   }
 
@@ -879,7 +879,7 @@ internal partial class Module1
   internal static unsafe bool NullNotEqualsPtr(int @null, ImportExportOptionsPtr* p)
   {
     if (@null != 0)
-      _com_issue_error(-2147467261);
+      _com_issue_error(E_POINTER);
     return PtrNotEqualsNull(p, 0);
   }
 
@@ -887,7 +887,7 @@ internal partial class Module1
   {
     *(int*) ptr = 0;
     int result = QueryInterfaceFrom(ptr, p);
-    if (result < 0 && result != -2147467262)
+    if (result < 0 && result != E_NOINTERFACE)
       _com_issue_error(result);
     return ptr;
   }
