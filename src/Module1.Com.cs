@@ -48,7 +48,7 @@ internal partial class Module1
     return ptr;
   }
 
-    internal static unsafe br* dfc(br* a, int p)
+    internal static unsafe VariableDescriptionPtr* dfc(VariableDescriptionPtr* a, int p)
     {
         return ConstructFromRaw(a, p);
     }
@@ -58,17 +58,17 @@ internal partial class Module1
         return ConstructFromRaw(a, p);
     }
 
-    internal static unsafe ed* dgu(ed* a, int p)
+    internal static unsafe MetaInformationPtr* dgu(MetaInformationPtr* a, int p)
     {
         return ConstructFromRaw(a, p);
     }
 
-    internal static unsafe ei* dgv(ei* a, int p)
+    internal static unsafe RelatedFilePtr* dgv(RelatedFilePtr* a, int p)
     {
         return ConstructFromRaw(a, p);
     }
 
-    internal static unsafe cd* dmq(cd* a, int p)
+    internal static unsafe VariableDescriptionsPtr* dmq(VariableDescriptionsPtr* a, int p)
     {
         return ConstructFromRaw(a, p);
     }
@@ -77,7 +77,7 @@ internal partial class Module1
     /// Queries p for the wrapper's interface, releases what the wrapper held and stores the result,
     /// which is null when the query fails. A null p answers E_NOINTERFACE, as a failed query does.
     /// </summary>
-    internal static unsafe int dnh(br* a, IUnknown* p)
+    internal static unsafe int dnh(VariableDescriptionPtr* a, IUnknown* p)
     {
         int result = 0;
         int hr = E_NOINTERFACE;
@@ -94,7 +94,7 @@ internal partial class Module1
     /// Compares the objects behind the wrapper and p by their IUnknown, which is one pointer per
     /// object however it is reached: 0 for the same object. An empty side counts as null.
     /// </summary>
-    internal static unsafe int dil(ff* a, CONVERTERMANAGER._IVDImportExportEvents* p)
+    internal static unsafe int dil(ImportExportEventsPtr* a, CONVERTERMANAGER._IVDImportExportEvents* p)
     {
         return GetIdentity((void*)*(int*)a) - GetIdentity(p);
     }

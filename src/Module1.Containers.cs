@@ -6,8 +6,8 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool dgg(fe* a, fe* iCmp)
     {
-        // The same kind of iterator as lr: the position at offset 8 and the byte at offset 12 decide.
-        return AreEqual((lr*)a, (lr*)iCmp);
+        // The same kind of iterator as MatchPosition: the position at offset 8 and the byte at offset 12 decide.
+        return AreEqual((MatchPosition*)a, (MatchPosition*)iCmp);
     }
 
   /// <summary>

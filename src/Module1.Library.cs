@@ -919,7 +919,7 @@ internal partial class Module1
 
   internal static unsafe void AssignFromString(dsstl.UnicodeString* pStr, std.NarrowString* src)
   {
-    AssignAnsi((dsstl.bf*) pStr, GetCString(src));
+    AssignAnsi(pStr, GetCString(src));
   }
 
   internal static unsafe void DeleteMatchResults(boost.WideMatchResults* x)

@@ -39,7 +39,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool cln(dsstl.bf* a, HINSTANCE__* hInst, uint nID)
+    internal static unsafe bool cln(dsstl.UnicodeString* a, HINSTANCE__* hInst, uint nID)
     {
         ATL.ATLSTRINGRESOURCEIMAGE* image = FindStringResourceImage(hInst, nID);
         if (image == null)
@@ -52,7 +52,7 @@ internal partial class Module1
         return true;
     }
 
-    internal static unsafe int ddf(dsstl.bf* a, uint nID)
+    internal static unsafe int ddf(dsstl.UnicodeString* a, uint nID)
     {
         HINSTANCE__* instance = daa(nID, 0);
         if (instance == null)
@@ -63,7 +63,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool ctm(dsstl.bf* a, void* pv)
+    internal static unsafe bool ctm(dsstl.UnicodeString* a, void* pv)
     {
         bool loaded = false;
         if (pv != null && ((nint)pv & -65536) == 0)
@@ -78,14 +78,14 @@ internal partial class Module1
     // in characters, the terminator not counted); the CString holds a pointer to the characters.
     // A zeroed 4-byte slot (a null pointer) is an empty string without a block.
 
-    internal static unsafe void cgo(ATL.ds* a, char* pch, int nLength, ATL.IAtlStringMgr* pStringMgr)
+    internal static unsafe void cgo(ATL.CSimpleStringT* a, char* pch, int nLength, ATL.IAtlStringMgr* pStringMgr)
     {
         *(int*)a = 0;
         memcpy(cgs(a, nLength), pch, (uint)(nLength * 2));
         cgt(a, nLength);
     }
 
-    internal static unsafe void cgq(ATL.ds* a, ATL.ds* strSrc)
+    internal static unsafe void cgq(ATL.CSimpleStringT* a, ATL.CSimpleStringT* strSrc)
     {
         int length = *(int*)strSrc == 0 ? 0 : *(int*)(*(int*)strSrc - 8);
         char* buffer = cgs(a, length);
@@ -96,7 +96,7 @@ internal partial class Module1
     /// <summary>
     /// A buffer of at least nMinBufferLength characters (and a terminator), keeping the text.
     /// </summary>
-    internal static unsafe char* cgs(ATL.ds* a, int nMinBufferLength)
+    internal static unsafe char* cgs(ATL.CSimpleStringT* a, int nMinBufferLength)
     {
         char* chars = (char*)*(int*)a;
         if (chars == null || *(int*)((nint)chars - 4) < nMinBufferLength)
@@ -115,7 +115,7 @@ internal partial class Module1
         return chars;
     }
 
-    internal static unsafe void cgt(ATL.ds* a, int nNewLength)
+    internal static unsafe void cgt(ATL.CSimpleStringT* a, int nNewLength)
     {
         char* chars = (char*)*(int*)a;
         *(int*)((nint)chars - 8) = nNewLength;
@@ -153,7 +153,7 @@ internal partial class Module1
     /// A buffer of at least nLength characters (and a terminator); without bKeepText the string is
     /// emptied first, so nothing is copied.
     /// </summary>
-    internal static unsafe char* cdf(dsstl.bf* a, uint nLength, [MarshalAs(UnmanagedType.U1)] bool bKeepText)
+    internal static unsafe char* cdf(dsstl.UnicodeString* a, uint nLength, [MarshalAs(UnmanagedType.U1)] bool bKeepText)
     {
         if (!bKeepText)
         {
@@ -163,7 +163,7 @@ internal partial class Module1
         return GetWideData((std.WideString*)a);
     }
 
-    internal static unsafe void cdg(dsstl.bf* a, uint nLength)
+    internal static unsafe void cdg(dsstl.UnicodeString* a, uint nLength)
     {
         *(int*)((nint)a + 16) = (int)nLength;
         GetWideData((std.WideString*)a)[nLength] = '\0';
@@ -190,7 +190,7 @@ internal partial class Module1
     /// Compares count characters of the string from pos (fewer where it ends first) with length
     /// characters at ptr: -1, 0 or 1, a shorter equal beginning ordering first.
     /// </summary>
-    internal static unsafe int dji(std.cz* a, uint pos, uint count, char* ptr, uint length)
+    internal static unsafe int dji(std.WideString* a, uint pos, uint count, char* ptr, uint length)
     {
         uint size = (uint)(*(int*)((nint)a + 16));
         if (count > size - pos)
@@ -213,7 +213,7 @@ internal partial class Module1
     /// wide string.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool diw(sbyte* left, dsstl.bf* right)
+    internal static unsafe bool diw(sbyte* left, dsstl.UnicodeString* right)
     {
         uint length = (uint)(*(int*)((nint)right + 16));
         char* chars = GetWideData((std.WideString*)right);
@@ -281,9 +281,9 @@ internal partial class Module1
     /// Sets the progress (the count at offset 8: the value itself, or the value added to it) and
     /// appends an entry to the info list at offset 40 with that progress, a reference to the
     /// variable description and a copy of the text. An entry: next at 0, progress at 4, the
-    /// description at 8, the text (a dsstl.bf) at 12; 40 bytes.
+    /// description at 8, the text (a dsstl.UnicodeString) at 12; 40 bytes.
     /// </summary>
-    internal static unsafe void dcu(VdCConversionInformationHandler* a, br* rspiVariableDescription, uint ulProgressValue, dsstl.bf* text, [MarshalAs(UnmanagedType.U1)] bool bIsAbsoluteProgressValue)
+    internal static unsafe void dcu(VdCConversionInformationHandler* a, VariableDescriptionPtr* rspiVariableDescription, uint ulProgressValue, dsstl.UnicodeString* text, [MarshalAs(UnmanagedType.U1)] bool bIsAbsoluteProgressValue)
     {
         if (bIsAbsoluteProgressValue)
         {
@@ -301,7 +301,7 @@ internal partial class Module1
         {
             AddRef(description);
         }
-        dsstl.bf* copy = (dsstl.bf*)((nint)entry + 12);
+        dsstl.UnicodeString* copy = (dsstl.UnicodeString*)((nint)entry + 12);
         uint length = (uint)(*(int*)((nint)text + 16));
         memcpy(cdf(copy, length, false), GetWideData((std.WideString*)text), length * 2u);
         cdg(copy, length);

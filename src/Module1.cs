@@ -20,7 +20,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(bs* a, int @null)
+    internal static unsafe bool IsNotNull(BusClusterPtr* a, int @null)
     {
         return !IsNull(a, @null);
     }
@@ -60,7 +60,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNull(bs* a, int @null)
+    internal static unsafe bool IsNull(BusClusterPtr* a, int @null)
     {
         if (@null != 0)
         {
@@ -166,13 +166,13 @@ internal partial class Module1
         bva(wmemcpy_s(pszDest, (uint)nDestLength, pszSrc, (uint)nSrcLength));
     }
 
-    internal static unsafe void UpdateProgress(VdCConversionInformationHandler* a, br* rspiVariableDescription, uint ulProgressValue, uint uiDescriptionID, [MarshalAs(UnmanagedType.U1)] bool bIsAbsoluteProgressValue)
+    internal static unsafe void UpdateProgress(VdCConversionInformationHandler* a, VariableDescriptionPtr* rspiVariableDescription, uint ulProgressValue, uint uiDescriptionID, [MarshalAs(UnmanagedType.U1)] bool bIsAbsoluteProgressValue)
     {
         // Progress is reported only when ddf returns nonzero for the description text stored at
         // offset 12 and this description id.
-        if (ddf((dsstl.bf*)((nint)a + 12), uiDescriptionID) != 0)
+        if (ddf((dsstl.UnicodeString*)((nint)a + 12), uiDescriptionID) != 0)
         {
-            dcu(a, rspiVariableDescription, ulProgressValue, (dsstl.bf*)((nint)a + 12), bIsAbsoluteProgressValue);
+            dcu(a, rspiVariableDescription, ulProgressValue, (dsstl.UnicodeString*)((nint)a + 12), bIsAbsoluteProgressValue);
         }
     }
 
@@ -186,32 +186,32 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe dsstl.bf* GetFirstText(DsCImportOperationInfo* a)
+    internal static unsafe dsstl.UnicodeString* GetFirstText(DsCImportOperationInfo* a)
     {
-        return (dsstl.bf*)a;
+        return (dsstl.UnicodeString*)a;
     }
 
-    internal static unsafe cd* GetFirstDescriptions(DsCImportOperationInfo* a)
+    internal static unsafe VariableDescriptionsPtr* GetFirstDescriptions(DsCImportOperationInfo* a)
     {
-        return (cd*)((nint)a + 28);
+        return (VariableDescriptionsPtr*)((nint)a + 28);
     }
 
-    internal static unsafe fr* GetImportOptions(DsCImportOperationInfo* a)
+    internal static unsafe BusImportOptionsPtr* GetImportOptions(DsCImportOperationInfo* a)
     {
-        return (fr*)((nint)a + 32);
+        return (BusImportOptionsPtr*)((nint)a + 32);
     }
 
-    internal static unsafe dsstl.bf* GetSecondText(DsCImportOperationInfo* a)
+    internal static unsafe dsstl.UnicodeString* GetSecondText(DsCImportOperationInfo* a)
     {
-        return (dsstl.bf*)((nint)a + 36);
+        return (dsstl.UnicodeString*)((nint)a + 36);
     }
 
-    internal static unsafe cd* GetSecondDescriptions(DsCImportOperationInfo* a)
+    internal static unsafe VariableDescriptionsPtr* GetSecondDescriptions(DsCImportOperationInfo* a)
     {
-        return (cd*)((nint)a + 64);
+        return (VariableDescriptionsPtr*)((nint)a + 64);
     }
 
-    internal static unsafe void MakeLower(dsstl.bf* a)
+    internal static unsafe void MakeLower(dsstl.UnicodeString* a)
     {
         // The buffer size passed is the length plus one for the terminator. _wcslwr_s fails when
         // the size does not cover the null, so this count must stay in step with the length field
@@ -219,13 +219,13 @@ internal partial class Module1
         _wcslwr_s(GetWideData((std.WideString*)a), (uint)(*(int*)((nint)a + 16) + 1));
     }
 
-    internal static unsafe ATL.bl* Assign(ATL.bl* a, ATL.bl* strSrc)
+    internal static unsafe ATL.CStringT* Assign(ATL.CStringT* a, ATL.CStringT* strSrc)
     {
-        cgq((ATL.ds*)a, (ATL.ds*)strSrc);
+        cgq((ATL.CSimpleStringT*)a, (ATL.CSimpleStringT*)strSrc);
         return a;
     }
 
-    internal static unsafe int ReverseFind(ATL.bl* a, [MarshalAs(UnmanagedType.U2)] char ch)
+    internal static unsafe int ReverseFind(ATL.CStringT* a, [MarshalAs(UnmanagedType.U2)] char ch)
     {
         char* buffer = (char*)*(int*)a;
         // Returns the index of the last occurrence of ch, or -1 when ch does not occur. The search
@@ -238,7 +238,7 @@ internal partial class Module1
         return (int)(found - buffer);
     }
 
-    internal static unsafe int LoadString(ATL.bl* a, uint nID)
+    internal static unsafe int LoadString(ATL.CStringT* a, uint nID)
     {
         // Finds which loaded module holds the string with this id; when no module does, the string
         // is left unchanged and 0 is returned.
@@ -250,28 +250,28 @@ internal partial class Module1
         return LoadString(a, instance, nID);
     }
 
-    internal static unsafe br* ConstructEmpty(br* a)
+    internal static unsafe VariableDescriptionPtr* ConstructEmpty(VariableDescriptionPtr* a)
     {
         *(int*)a = 0;
         return a;
     }
 
-    internal static unsafe br* ConstructCopy(br* a, br* cp)
+    internal static unsafe VariableDescriptionPtr* ConstructCopy(VariableDescriptionPtr* a, VariableDescriptionPtr* cp)
     {
         return dfc(a, *(int*)cp);
     }
 
-    internal static unsafe void Destroy(br* a)
+    internal static unsafe void Destroy(VariableDescriptionPtr* a)
     {
         ReleasePtr(a);
     }
 
-    internal static unsafe BASICVARDESC.IVDVariableDescription* GetInterfacePtr(br* a)
+    internal static unsafe BASICVARDESC.IVDVariableDescription* GetInterfacePtr(VariableDescriptionPtr* a)
     {
         return (BASICVARDESC.IVDVariableDescription*)*(int*)a;
     }
 
-    internal static unsafe BASICVARDESC.IVDVariableDescription* Dereference(br* a)
+    internal static unsafe BASICVARDESC.IVDVariableDescription* Dereference(VariableDescriptionPtr* a)
     {
         BASICVARDESC.IVDVariableDescription* pointer = (BASICVARDESC.IVDVariableDescription*)*(int*)a;
         // Raises E_POINTER instead of returning null, so callers can call through the result
@@ -294,12 +294,12 @@ internal partial class Module1
         return dff(a, *(int*)cp);
     }
 
-    internal static unsafe void Destroy(ed* a)
+    internal static unsafe void Destroy(MetaInformationPtr* a)
     {
         ReleasePtr(a);
     }
 
-    internal static unsafe BASICVARDESC.IVDMetaInformation* Dereference(ed* a)
+    internal static unsafe BASICVARDESC.IVDMetaInformation* Dereference(MetaInformationPtr* a)
     {
         BASICVARDESC.IVDMetaInformation* pointer = (BASICVARDESC.IVDMetaInformation*)*(int*)a;
         if (pointer == null)
@@ -310,12 +310,12 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool HasInterface(ed* a)
+    internal static unsafe bool HasInterface(MetaInformationPtr* a)
     {
         return *(int*)a != 0;
     }
 
-    internal static unsafe void Destroy(ee* a)
+    internal static unsafe void Destroy(MetaInformationsPtr* a)
     {
         ReleasePtr(a);
     }
@@ -330,22 +330,22 @@ internal partial class Module1
         ReleasePtr(a);
     }
 
-    internal static unsafe void Destroy(ei* a)
+    internal static unsafe void Destroy(RelatedFilePtr* a)
     {
         ReleasePtr(a);
     }
 
-    internal static unsafe void Destroy(ej* a)
+    internal static unsafe void Destroy(RelatedFilesPtr* a)
     {
         ReleasePtr(a);
     }
 
-    internal static unsafe void Destroy(eq* a)
+    internal static unsafe void Destroy(VariableDescriptionInfoPtr* a)
     {
         ReleasePtr(a);
     }
 
-    internal static unsafe BASICVARDESC.IVDVariableDescriptionInfo* Dereference(eq* a)
+    internal static unsafe BASICVARDESC.IVDVariableDescriptionInfo* Dereference(VariableDescriptionInfoPtr* a)
     {
         BASICVARDESC.IVDVariableDescriptionInfo* pointer = (BASICVARDESC.IVDVariableDescriptionInfo*)*(int*)a;
         if (pointer == null)
@@ -360,12 +360,12 @@ internal partial class Module1
         ReleasePtr(a);
     }
 
-    internal static unsafe void Destroy(cd* a)
+    internal static unsafe void Destroy(VariableDescriptionsPtr* a)
     {
         ReleasePtr(a);
     }
 
-    internal static unsafe BASICVARDESC.IVDVariableDescriptions* Dereference(cd* a)
+    internal static unsafe BASICVARDESC.IVDVariableDescriptions* Dereference(VariableDescriptionsPtr* a)
     {
         BASICVARDESC.IVDVariableDescriptions* pointer = (BASICVARDESC.IVDVariableDescriptions*)*(int*)a;
         if (pointer == null)
@@ -386,7 +386,7 @@ internal partial class Module1
         return !dgg(a, iCmp);
     }
 
-    internal static unsafe CONVERTERMANAGER._IVDImportExportEvents* Dereference(ff* a)
+    internal static unsafe CONVERTERMANAGER._IVDImportExportEvents* Dereference(ImportExportEventsPtr* a)
     {
         CONVERTERMANAGER._IVDImportExportEvents* pointer = (CONVERTERMANAGER._IVDImportExportEvents*)*(int*)a;
         if (pointer == null)
@@ -396,12 +396,12 @@ internal partial class Module1
         return pointer;
     }
 
-    internal static unsafe BusConverter.IVDBusImportOptions* GetInterfacePtr(fr* a)
+    internal static unsafe BusConverter.IVDBusImportOptions* GetInterfacePtr(BusImportOptionsPtr* a)
     {
         return (BusConverter.IVDBusImportOptions*)*(int*)a;
     }
 
-    internal static unsafe BusConverter.IVDBusImportOptions* Dereference(fr* a)
+    internal static unsafe BusConverter.IVDBusImportOptions* Dereference(BusImportOptionsPtr* a)
     {
         BusConverter.IVDBusImportOptions* pointer = (BusConverter.IVDBusImportOptions*)*(int*)a;
         if (pointer == null)
@@ -412,17 +412,17 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool HasInterface(fr* a)
+    internal static unsafe bool HasInterface(BusImportOptionsPtr* a)
     {
         return *(int*)a != 0;
     }
 
-    internal static unsafe void Destroy(lj* a)
+    internal static unsafe void Destroy(CollectionBasePtr* a)
     {
         ReleasePtr(a);
     }
 
-    internal static unsafe BASICVARDESC.IVDCollectionBase* Dereference(lj* a)
+    internal static unsafe BASICVARDESC.IVDCollectionBase* Dereference(CollectionBasePtr* a)
     {
         BASICVARDESC.IVDCollectionBase* pointer = (BASICVARDESC.IVDCollectionBase*)*(int*)a;
         if (pointer == null)
@@ -433,7 +433,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool HasInterface(lj* a)
+    internal static unsafe bool HasInterface(CollectionBasePtr* a)
     {
         return *(int*)a != 0;
     }
@@ -442,14 +442,14 @@ internal partial class Module1
     /// Stores the value and then sets the presence flag right after it. HasValue reads only that
     /// flag, so both writes are needed together.
     /// </summary>
-    internal static unsafe lk* SetValue(lk* a, BASICVARDESC.vdacVDAccessibilityConstants* newVal)
+    internal static unsafe OptionalAccessibility* SetValue(OptionalAccessibility* a, BASICVARDESC.vdacVDAccessibilityConstants* newVal)
     {
         *(int*)a = *(int*)newVal;
         *(sbyte*)((nint)a + 4) = 1;
         return a;
     }
 
-    internal static unsafe ll* SetValue(ll* a, BASICVARDESC.vdmvcVDMetaInformationVisibilityConstants* newVal)
+    internal static unsafe OptionalMetaInformationVisibility* SetValue(OptionalMetaInformationVisibility* a, BASICVARDESC.vdmvcVDMetaInformationVisibilityConstants* newVal)
     {
         *(int*)a = *(int*)newVal;
         *(sbyte*)((nint)a + 4) = 1;
@@ -467,7 +467,7 @@ internal partial class Module1
     /// For the double form the flag sits at offset 8, directly after the 8-byte value, rather than
     /// at offset 4.
     /// </summary>
-    internal static unsafe lm* SetValue(lm* a, double* newVal)
+    internal static unsafe OptionalDouble* SetValue(OptionalDouble* a, double* newVal)
     {
         *(double*)a = *newVal;
         *(sbyte*)((nint)a + 8) = 1;
@@ -481,18 +481,18 @@ internal partial class Module1
         return a;
     }
 
-    internal static unsafe int LoadString(dsstl.bf* a, HINSTANCE__* hInst, uint nID)
+    internal static unsafe int LoadString(dsstl.UnicodeString* a, HINSTANCE__* hInst, uint nID)
     {
         return cln(a, hInst, nID) ? 1 : 0;
     }
 
-    internal static unsafe ATL.bl* ConstructString(ATL.bl* a, char* pch, int nLength, ATL.IAtlStringMgr* pStringMgr)
+    internal static unsafe ATL.CStringT* ConstructString(ATL.CStringT* a, char* pch, int nLength, ATL.IAtlStringMgr* pStringMgr)
     {
-        cgo((ATL.ds*)a, pch, nLength, pStringMgr);
+        cgo((ATL.CSimpleStringT*)a, pch, nLength, pStringMgr);
         return a;
     }
 
-    internal static unsafe int LoadString(ATL.bl* a, HINSTANCE__* hInstance, uint nID)
+    internal static unsafe int LoadString(ATL.CStringT* a, HINSTANCE__* hInstance, uint nID)
     {
         ATL.ATLSTRINGRESOURCEIMAGE* image = FindStringResourceImage(hInstance, nID);
         if (image == null)
@@ -503,15 +503,15 @@ internal partial class Module1
         // with no terminator. The count is passed as the source length so CopyChars never has to
         // scan for a null.
         int length = *(ushort*)image;
-        CopyChars(cgs((ATL.ds*)a, length), length, (char*)((nint)image + 2), *(ushort*)image);
+        CopyChars(cgs((ATL.CSimpleStringT*)a, length), length, (char*)((nint)image + 2), *(ushort*)image);
         // Sets the string length to the copied count; the buffer obtained just before is not
         // null-terminated by the copy itself.
-        cgt((ATL.ds*)a, length);
+        cgt((ATL.CSimpleStringT*)a, length);
         return 1;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool CheckImplicitLoad(ATL.bl* a, void* pv)
+    internal static unsafe bool CheckImplicitLoad(ATL.CStringT* a, void* pv)
     {
         bool loaded = false;
         // A pointer value below 0x10000 is taken as a resource id rather than a string address.
@@ -527,18 +527,18 @@ internal partial class Module1
         return loaded;
     }
 
-    internal static unsafe ed* ConstructEmpty(ed* a)
+    internal static unsafe MetaInformationPtr* ConstructEmpty(MetaInformationPtr* a)
     {
         *(int*)a = 0;
         return a;
     }
 
-    internal static unsafe ed* ConstructCopy(ed* a, ed* cp)
+    internal static unsafe MetaInformationPtr* ConstructCopy(MetaInformationPtr* a, MetaInformationPtr* cp)
     {
         return dgu(a, *(int*)cp);
     }
 
-    internal static unsafe BASICVARDESC.IVDMetaInformations* Dereference(ee* a)
+    internal static unsafe BASICVARDESC.IVDMetaInformations* Dereference(MetaInformationsPtr* a)
     {
         BASICVARDESC.IVDMetaInformations* pointer = (BASICVARDESC.IVDMetaInformations*)*(int*)a;
         if (pointer == null)
@@ -548,23 +548,23 @@ internal partial class Module1
         return pointer;
     }
 
-    internal static unsafe ei* ConstructEmpty(ei* a)
+    internal static unsafe RelatedFilePtr* ConstructEmpty(RelatedFilePtr* a)
     {
         *(int*)a = 0;
         return a;
     }
 
-    internal static unsafe ei* ConstructCopy(ei* a, ei* cp)
+    internal static unsafe RelatedFilePtr* ConstructCopy(RelatedFilePtr* a, RelatedFilePtr* cp)
     {
         return dgv(a, *(int*)cp);
     }
 
-    internal static unsafe BASICVARDESC.IVDRelatedFile* GetInterfacePtr(ei* a)
+    internal static unsafe BASICVARDESC.IVDRelatedFile* GetInterfacePtr(RelatedFilePtr* a)
     {
         return (BASICVARDESC.IVDRelatedFile*)*(int*)a;
     }
 
-    internal static unsafe BASICVARDESC.IVDRelatedFile* Dereference(ei* a)
+    internal static unsafe BASICVARDESC.IVDRelatedFile* Dereference(RelatedFilePtr* a)
     {
         BASICVARDESC.IVDRelatedFile* pointer = (BASICVARDESC.IVDRelatedFile*)*(int*)a;
         if (pointer == null)
@@ -574,7 +574,7 @@ internal partial class Module1
         return pointer;
     }
 
-    internal static unsafe BASICVARDESC.IVDRelatedFiles* Dereference(ej* a)
+    internal static unsafe BASICVARDESC.IVDRelatedFiles* Dereference(RelatedFilesPtr* a)
     {
         BASICVARDESC.IVDRelatedFiles* pointer = (BASICVARDESC.IVDRelatedFiles*)*(int*)a;
         if (pointer == null)
@@ -584,25 +584,25 @@ internal partial class Module1
         return pointer;
     }
 
-    internal static unsafe bs* ConstructEmpty(bs* a)
+    internal static unsafe BusClusterPtr* ConstructEmpty(BusClusterPtr* a)
     {
         *(int*)a = 0;
         return a;
     }
 
-    internal static unsafe BASICVARDESC.IVDBusCluster* GetInterfacePtr(bs* a)
+    internal static unsafe BASICVARDESC.IVDBusCluster* GetInterfacePtr(BusClusterPtr* a)
     {
         return (BASICVARDESC.IVDBusCluster*)*(int*)a;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool HasValue(ll* a)
+    internal static unsafe bool HasValue(OptionalMetaInformationVisibility* a)
     {
         return *(byte*)((nint)a + 4) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool HasValue(lm* a)
+    internal static unsafe bool HasValue(OptionalDouble* a)
     {
         return *(byte*)((nint)a + 8) != 0;
     }
@@ -614,7 +614,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsSameObject(ff* a, CONVERTERMANAGER._IVDImportExportEvents* p)
+    internal static unsafe bool IsSameObject(ImportExportEventsPtr* a, CONVERTERMANAGER._IVDImportExportEvents* p)
     {
         // Pointer identity is checked first as a fast path. Only when the pointers differ does dil
         // decide, and a return of 0 from it counts as the same object.
@@ -626,7 +626,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(int @null, cd* p)
+    internal static unsafe bool IsNotNull(int @null, VariableDescriptionsPtr* p)
     {
         if (@null != 0)
         {
@@ -636,7 +636,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(int @null, br* p)
+    internal static unsafe bool IsNotNull(int @null, VariableDescriptionPtr* p)
     {
         if (@null != 0)
         {
@@ -646,7 +646,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AreNotEqual(sbyte* _L, dsstl.bf* _R)
+    internal static unsafe bool AreNotEqual(sbyte* _L, dsstl.UnicodeString* _R)
     {
         return !diw(_L, _R);
     }
@@ -662,7 +662,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(int @null, ed* p)
+    internal static unsafe bool IsNotNull(int @null, MetaInformationPtr* p)
     {
         if (@null != 0)
         {
@@ -672,7 +672,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(int @null, ei* p)
+    internal static unsafe bool IsNotNull(int @null, RelatedFilePtr* p)
     {
         if (@null != 0)
         {
@@ -682,7 +682,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(int @null, bs* p)
+    internal static unsafe bool IsNotNull(int @null, BusClusterPtr* p)
     {
         if (@null != 0)
         {
@@ -692,25 +692,25 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(br* a, int @null)
+    internal static unsafe bool IsNotNull(VariableDescriptionPtr* a, int @null)
     {
         return !IsNull(a, @null);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(ed* a, int @null)
+    internal static unsafe bool IsNotNull(MetaInformationPtr* a, int @null)
     {
         return !IsNull(a, @null);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(ei* a, int @null)
+    internal static unsafe bool IsNotNull(RelatedFilePtr* a, int @null)
     {
         return !IsNull(a, @null);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNull(cd* a, int @null)
+    internal static unsafe bool IsNull(VariableDescriptionsPtr* a, int @null)
     {
         if (@null != 0)
         {
@@ -720,13 +720,13 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(cd* a, int @null)
+    internal static unsafe bool IsNotNull(VariableDescriptionsPtr* a, int @null)
     {
         return !IsNull(a, @null);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNull(br* a, int @null)
+    internal static unsafe bool IsNull(VariableDescriptionPtr* a, int @null)
     {
         if (@null != 0)
         {
@@ -736,7 +736,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNull(ed* a, int @null)
+    internal static unsafe bool IsNull(MetaInformationPtr* a, int @null)
     {
         if (@null != 0)
         {
@@ -746,7 +746,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNull(ei* a, int @null)
+    internal static unsafe bool IsNull(RelatedFilePtr* a, int @null)
     {
         if (@null != 0)
         {
@@ -755,7 +755,7 @@ internal partial class Module1
         return *(int*)a == 0;
     }
 
-    internal static unsafe void AssignAnsi(dsstl.bf* pStr, sbyte* pszSrc)
+    internal static unsafe void AssignAnsi(dsstl.UnicodeString* pStr, sbyte* pszSrc)
     {
         // ctm gets the first chance to handle the source. The ANSI conversion below runs only when
         // ctm reports that it did not handle it.
@@ -765,7 +765,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void SetAnsiText(dsstl.bf* a, sbyte* pszSrc, int nLen)
+    internal static unsafe void SetAnsiText(dsstl.UnicodeString* a, sbyte* pszSrc, int nLen)
     {
         // The count includes one extra byte so the source terminator is converted as well; pszSrc
         // must therefore be null-terminated at nLen. Code page 0 is CP_ACP, the system ANSI code
@@ -779,13 +779,13 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(ee* a, int @null)
+    internal static unsafe bool IsNotNull(MetaInformationsPtr* a, int @null)
     {
         return !IsNull(a, @null);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(ej* a, int @null)
+    internal static unsafe bool IsNotNull(RelatedFilesPtr* a, int @null)
     {
         return !IsNull(a, @null);
     }
@@ -794,14 +794,14 @@ internal partial class Module1
     /// Compares the whole of the left string against the right string using both stored lengths, so
     /// embedded nulls count and no terminator is needed.
     /// </summary>
-    internal static unsafe int Compare(std.cz* a, std.cz* _Right)
+    internal static unsafe int Compare(std.WideString* a, std.WideString* _Right)
     {
         uint rightLength = (uint)(*(int*)((nint)_Right + 16));
-        return dji(a, 0u, (uint)(*(int*)((nint)a + 16)), GetWideData((std.WideString*)_Right), rightLength);
+        return dji(a, 0u, (uint)(*(int*)((nint)a + 16)), GetWideData(_Right), rightLength);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNull(ee* a, int @null)
+    internal static unsafe bool IsNull(MetaInformationsPtr* a, int @null)
     {
         if (@null != 0)
         {
@@ -811,7 +811,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNull(ej* a, int @null)
+    internal static unsafe bool IsNull(RelatedFilesPtr* a, int @null)
     {
         if (@null != 0)
         {
@@ -835,34 +835,34 @@ internal partial class Module1
         return (void*)a;
     }
 
-    internal static unsafe cd* ConstructCopy(cd* a, cd* cp)
+    internal static unsafe VariableDescriptionsPtr* ConstructCopy(VariableDescriptionsPtr* a, VariableDescriptionsPtr* cp)
     {
         return dmq(a, *(int*)cp);
     }
 
-    internal static unsafe void Destroy(ce* a)
+    internal static unsafe void Destroy(ImportExportOptionsPtr* a)
     {
         ReleasePtr(a);
     }
 
-    internal static unsafe void Destroy(fr* a)
+    internal static unsafe void Destroy(BusImportOptionsPtr* a)
     {
         ReleasePtr(a);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AreNotEqual(lr* a, lr* iCmp)
+    internal static unsafe bool AreNotEqual(MatchPosition* a, MatchPosition* iCmp)
     {
         return !AreEqual(a, iCmp);
     }
 
-    internal static unsafe br* GetVariableDescription(lr* a)
+    internal static unsafe VariableDescriptionPtr* GetVariableDescription(MatchPosition* a)
     {
-        return (br*)((nint)a + 20);
+        return (VariableDescriptionPtr*)((nint)a + 20);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AreEqual(lr* a, lr* iCmp)
+    internal static unsafe bool AreEqual(MatchPosition* a, MatchPosition* iCmp)
     {
         // Two iterators are equal when both the 32-bit position at offset 8 and the byte at offset
         // 12 match. The object at offset 20 takes no part in equality.
@@ -870,7 +870,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNull(int @null, cd* p)
+    internal static unsafe bool IsNull(int @null, VariableDescriptionsPtr* p)
     {
         if (@null != 0)
         {
@@ -879,7 +879,7 @@ internal partial class Module1
         return *(int*)p == 0;
     }
 
-    internal static unsafe br* AssignFromUnknown(br* a, IUnknown* p)
+    internal static unsafe VariableDescriptionPtr* AssignFromUnknown(VariableDescriptionPtr* a, IUnknown* p)
     {
         int hr = dnh(a, p);
         // E_NOINTERFACE is tolerated and leaves the wrapper in whatever state dnh set, so the
@@ -891,7 +891,7 @@ internal partial class Module1
         return a;
     }
 
-    internal static unsafe CONVERTERMANAGER.IVDImportExportOptions* Dereference(ce* a)
+    internal static unsafe CONVERTERMANAGER.IVDImportExportOptions* Dereference(ImportExportOptionsPtr* a)
     {
         CONVERTERMANAGER.IVDImportExportOptions* pointer = (CONVERTERMANAGER.IVDImportExportOptions*)*(int*)a;
         if (pointer == null)
@@ -902,19 +902,19 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(ce* a, int @null)
+    internal static unsafe bool IsNotNull(ImportExportOptionsPtr* a, int @null)
     {
         return !IsNull(a, @null);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(di* a, int @null)
+    internal static unsafe bool IsNotNull(MessagePtr* a, int @null)
     {
         return !IsNull(a, @null);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNull(ce* a, int @null)
+    internal static unsafe bool IsNull(ImportExportOptionsPtr* a, int @null)
     {
         if (@null != 0)
         {
@@ -924,7 +924,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNull(di* a, int @null)
+    internal static unsafe bool IsNull(MessagePtr* a, int @null)
     {
         if (@null != 0)
         {
@@ -946,15 +946,15 @@ internal partial class Module1
 
     internal static unsafe void Destroy(DsCCommonBusDataMessage* a)
     {
-        ReleasePtr((di*)a);
+        ReleasePtr((MessagePtr*)a);
     }
 
-    internal static unsafe di* GetMessagePtr(DsCCommonBusDataMessage* a)
+    internal static unsafe MessagePtr* GetMessagePtr(DsCCommonBusDataMessage* a)
     {
-        return (di*)a;
+        return (MessagePtr*)a;
     }
 
-    internal static unsafe BASICVARDESC.IVDBusController* Dereference(bv* a)
+    internal static unsafe BASICVARDESC.IVDBusController* Dereference(BusControllerPtr* a)
     {
         BASICVARDESC.IVDBusController* pointer = (BASICVARDESC.IVDBusController*)*(int*)a;
         if (pointer == null)
@@ -964,12 +964,12 @@ internal partial class Module1
         return pointer;
     }
 
-    internal static unsafe void Destroy(bw* a)
+    internal static unsafe void Destroy(BusConnectorPtr* a)
     {
         ReleasePtr(a);
     }
 
-    internal static unsafe BASICVARDESC.IVDBusConnector* Dereference(bw* a)
+    internal static unsafe BASICVARDESC.IVDBusConnector* Dereference(BusConnectorPtr* a)
     {
         BASICVARDESC.IVDBusConnector* pointer = (BASICVARDESC.IVDBusConnector*)*(int*)a;
         if (pointer == null)
@@ -979,13 +979,13 @@ internal partial class Module1
         return pointer;
     }
 
-    internal static unsafe BASICVARDESC.IVDBusConnector* GetInterfacePtr(bw* a)
+    internal static unsafe BASICVARDESC.IVDBusConnector* GetInterfacePtr(BusConnectorPtr* a)
     {
         return (BASICVARDESC.IVDBusConnector*)*(int*)a;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(int @null, bw* p)
+    internal static unsafe bool IsNotNull(int @null, BusConnectorPtr* p)
     {
         if (@null != 0)
         {
@@ -995,13 +995,13 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(bw* a, int @null)
+    internal static unsafe bool IsNotNull(BusConnectorPtr* a, int @null)
     {
         return !IsNull(a, @null);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNull(bw* a, int @null)
+    internal static unsafe bool IsNull(BusConnectorPtr* a, int @null)
     {
         if (@null != 0)
         {
@@ -1017,7 +1017,7 @@ internal partial class Module1
         return a;
     }
 
-    internal static unsafe BASICVARDESC.IVDBusNetworkNode* Dereference(bu* a)
+    internal static unsafe BASICVARDESC.IVDBusNetworkNode* Dereference(BusNetworkNodePtr* a)
     {
         BASICVARDESC.IVDBusNetworkNode* pointer = (BASICVARDESC.IVDBusNetworkNode*)*(int*)a;
         if (pointer == null)
@@ -1027,24 +1027,24 @@ internal partial class Module1
         return pointer;
     }
 
-    internal static unsafe void Destroy(bv* a)
+    internal static unsafe void Destroy(BusControllerPtr* a)
     {
         ReleasePtr(a);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool HasInterface(bv* a)
+    internal static unsafe bool HasInterface(BusControllerPtr* a)
     {
         return *(int*)a != 0;
     }
 
-    internal static unsafe BASICVARDESC.IVDBusController* GetInterfacePtr(bv* a)
+    internal static unsafe BASICVARDESC.IVDBusController* GetInterfacePtr(BusControllerPtr* a)
     {
         return (BASICVARDESC.IVDBusController*)*(int*)a;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(int @null, bv* p)
+    internal static unsafe bool IsNotNull(int @null, BusControllerPtr* p)
     {
         if (@null != 0)
         {
@@ -1054,13 +1054,13 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(bv* a, int @null)
+    internal static unsafe bool IsNotNull(BusControllerPtr* a, int @null)
     {
         return !IsNull(a, @null);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNull(bv* a, int @null)
+    internal static unsafe bool IsNull(BusControllerPtr* a, int @null)
     {
         if (@null != 0)
         {
@@ -1069,18 +1069,18 @@ internal partial class Module1
         return *(int*)a == 0;
     }
 
-    internal static unsafe void Destroy(bu* a)
+    internal static unsafe void Destroy(BusNetworkNodePtr* a)
     {
         ReleasePtr(a);
     }
 
-    internal static unsafe BASICVARDESC.IVDBusNetworkNode* GetInterfacePtr(bu* a)
+    internal static unsafe BASICVARDESC.IVDBusNetworkNode* GetInterfacePtr(BusNetworkNodePtr* a)
     {
         return (BASICVARDESC.IVDBusNetworkNode*)*(int*)a;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(int @null, bu* p)
+    internal static unsafe bool IsNotNull(int @null, BusNetworkNodePtr* p)
     {
         if (@null != 0)
         {
@@ -1090,13 +1090,13 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNotNull(bu* a, int @null)
+    internal static unsafe bool IsNotNull(BusNetworkNodePtr* a, int @null)
     {
         return !IsNull(a, @null);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsNull(bu* a, int @null)
+    internal static unsafe bool IsNull(BusNetworkNodePtr* a, int @null)
     {
         if (@null != 0)
         {

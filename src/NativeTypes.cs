@@ -9,41 +9,40 @@ internal struct bn { }
 internal struct bo { }
 internal struct bp { }
 internal struct bq { }
-internal struct br { }
-internal struct bs { }
-internal struct bu { }
-internal struct bv { }
-internal struct bw { }
-internal struct cd { }
-internal struct ce { }
 internal struct dc { }
-internal struct di { }
 internal struct dj { }
 internal struct eb { }
-internal struct ed { }
-internal struct ee { }
 internal struct eg { }
-internal struct ei { }
-internal struct ej { }
-internal struct eq { }
 internal struct es { }
 internal struct eu { }
-internal struct ff { }
-internal struct fr { }
-internal struct lj { }
+internal struct BusClusterPtr { }
+internal struct BusConnectorPtr { }
+internal struct BusControllerPtr { }
+internal struct BusImportOptionsPtr { }
+internal struct BusNetworkNodePtr { }
 internal struct BusSignalPtr { }
+internal struct CollectionBasePtr { }
 internal struct DataObjectPtr { }
 internal struct DatabaseOptionsPtr { }
 internal struct ImportConverterPtr { }
+internal struct ImportExportEventsPtr { }
 internal struct ImportExportOptionsPtr { }
 internal struct InternalCalculatorPtr { }
 internal struct ItemPtr { }
 internal struct MeasurementPtr { }
+internal struct MessagePtr { }
+internal struct MetaInformationPtr { }
+internal struct MetaInformationsPtr { }
+internal struct RelatedFilePtr { }
+internal struct RelatedFilesPtr { }
 internal struct StatusObjectPtr { }
 internal struct TypedefPtr { }
 internal struct TypedefsPtr { }
 internal struct UnknownObjectPtr { }
 internal struct VariableAddressInfoPtr { }
+internal struct VariableDescriptionInfoPtr { }
+internal struct VariableDescriptionPtr { }
+internal struct VariableDescriptionsPtr { }
 internal struct VariableDisplayPtr { }
 internal struct VariableLimitInfoPtr { }
 internal struct VariablePtr { }
@@ -52,17 +51,16 @@ internal struct IUnknown { }
 
 // Optional values (value, then a presence flag) and flags.
 internal struct bh { }
-internal struct lk { }
-internal struct ll { }
-internal struct lm { }
 internal struct ln { }
+internal struct OptionalAccessibility { }
+internal struct OptionalDouble { }
+internal struct OptionalMetaInformationVisibility { }
 internal struct FlagRecord { }
 internal struct FlagState { }
 internal struct FlaggedPtrList { }
 
-// Iterators: fe and lr (also named MatchPosition) compare a position at offset 8 and a kind at 12.
+// Iterators: fe and MatchPosition compare a position at offset 8 and a kind at 12.
 internal struct fe { }
-internal struct lr { }
 internal struct MatchPosition { }
 
 // Classes of the module.
@@ -95,16 +93,15 @@ internal struct _bstr_t
 
 namespace dsstl
 {
-    // Wide string with 4 more bytes after the std.cz layout; both names stand for it.
-    internal struct bf { }
+    // Wide string with 4 more bytes after the std.WideString layout.
     internal struct UnicodeString { }
 }
 
 namespace ATL
 {
-    // CString: pointer to its characters at offset 0. bl and ds stand for the same layout.
-    internal struct bl { }
-    internal struct ds { }
+    // CString and its base: pointer to its characters at offset 0.
+    internal struct CStringT { }
+    internal struct CSimpleStringT { }
     internal struct IAtlStringMgr { }
     internal struct ATLSTRINGRESOURCEIMAGE { }
     internal struct CComDynamicUnkArray { }
@@ -115,7 +112,6 @@ namespace ATL
 namespace std
 {
     // Wide string: 16-byte buffer (or heap pointer), length at 16, capacity at 20.
-    internal struct cz { }
     internal struct WideString { }
     internal struct NarrowString { }
     internal struct PtrList { }

@@ -37,9 +37,9 @@ public unsafe class ComTests
     public void DereferenceRaisesEPointerOnAnEmptyWrapper()
     {
         IUnknown* o = Module1.CreateComObject();
-        Raises(E_POINTER, () => Module1.Dereference((br*)Wrapper()));
+        Raises(E_POINTER, () => Module1.Dereference((VariableDescriptionPtr*)Wrapper()));
         Raises(E_POINTER, () => Module1.DereferencePtr((TypedefPtr*)Wrapper()));
-        Assert.True(Module1.Dereference((br*)Wrapper(o)) == o);
+        Assert.True(Module1.Dereference((VariableDescriptionPtr*)Wrapper(o)) == o);
         Assert.True(Module1.DereferencePtr((TypedefPtr*)Wrapper(o)) == o);
     }
 
@@ -59,11 +59,11 @@ public unsafe class ComTests
     {
         IUnknown* o = Module1.CreateComObject();
         void* w = Wrapper(o), copy = Wrapper(), assigned = Wrapper();
-        Module1.ConstructCopy((br*)copy, (br*)w);
+        Module1.ConstructCopy((VariableDescriptionPtr*)copy, (VariableDescriptionPtr*)w);
         Module1.ConstructCopy((dj*)Wrapper(), (dj*)w);
-        Module1.ConstructCopy((ed*)Wrapper(), (ed*)w);
-        Module1.ConstructCopy((ei*)Wrapper(), (ei*)w);
-        Module1.ConstructCopy((cd*)Wrapper(), (cd*)w);
+        Module1.ConstructCopy((MetaInformationPtr*)Wrapper(), (MetaInformationPtr*)w);
+        Module1.ConstructCopy((RelatedFilePtr*)Wrapper(), (RelatedFilePtr*)w);
+        Module1.ConstructCopy((VariableDescriptionsPtr*)Wrapper(), (VariableDescriptionsPtr*)w);
         Module1.CopyAssignPtr((TypedefPtr*)assigned, (TypedefPtr*)w);
         Assert.Equal(7, Count(o));
         Assert.True(*(int*)copy == (int)o);
@@ -71,16 +71,16 @@ public unsafe class ComTests
         {
             Module1.Release(o);
         }
-        Module1.Destroy((br*)copy);
+        Module1.Destroy((VariableDescriptionPtr*)copy);
         Module1.DestroyPtr((VariablePtr*)assigned);
         Assert.Equal(1, Count(o));
-        Module1.Destroy((br*)w);
+        Module1.Destroy((VariableDescriptionPtr*)w);
         Assert.False(Module1.IsAllocated(o));
 
         // An empty wrapper copies as empty; destroying it releases nothing.
-        Module1.ConstructCopy((br*)copy, (br*)Wrapper());
+        Module1.ConstructCopy((VariableDescriptionPtr*)copy, (VariableDescriptionPtr*)Wrapper());
         Assert.Equal(0, *(int*)copy);
-        Module1.Destroy((br*)copy);
+        Module1.Destroy((VariableDescriptionPtr*)copy);
     }
 
     [Fact]
@@ -88,7 +88,7 @@ public unsafe class ComTests
     {
         IUnknown* old = Module1.CreateComObject(), other = Module1.CreateComObject();
         IUnknown* answers = Module1.CreateComObject(typeof(BASICVARDESC.IVDVariableDescription).GUID);
-        br* w = (br*)Wrapper(old);
+        VariableDescriptionPtr* w = (VariableDescriptionPtr*)Wrapper(old);
         Module1.AssignFromUnknown(w, answers);
         Assert.True(*(int*)w == (int)answers);
         Assert.Equal(2, Count(answers));
@@ -109,10 +109,10 @@ public unsafe class ComTests
     public void IsSameObjectComparesThroughIUnknown()
     {
         IUnknown* o = Module1.CreateComObject(), tearOff = Module1.CreateTearOff(o);
-        ff* w = (ff*)Wrapper(o);
+        ImportExportEventsPtr* w = (ImportExportEventsPtr*)Wrapper(o);
         Assert.True(Module1.IsSameObject(w, (_IVDImportExportEvents*)tearOff));
         Assert.False(Module1.IsSameObject(w, (_IVDImportExportEvents*)Module1.CreateComObject()));
-        Assert.False(Module1.IsSameObject((ff*)Wrapper(), (_IVDImportExportEvents*)tearOff));
+        Assert.False(Module1.IsSameObject((ImportExportEventsPtr*)Wrapper(), (_IVDImportExportEvents*)tearOff));
         Assert.Equal(2, Count(o));
         Assert.Equal(1, Count(tearOff));
     }

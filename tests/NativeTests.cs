@@ -67,11 +67,11 @@ public unsafe class NativeTests
         new Span<byte>(a, 16).Clear();
         new Span<byte>(b, 16).Clear();
         double d = 2.5;
-        Assert.False(Module1.HasValue((lm*)a));
-        Module1.SetValue((lm*)a, &d);
+        Assert.False(Module1.HasValue((OptionalDouble*)a));
+        Module1.SetValue((OptionalDouble*)a, &d);
         Assert.Equal(2.5, *(double*)a);
         Assert.Equal(1, a[8]);
-        Assert.True(Module1.HasValue((lm*)a));
+        Assert.True(Module1.HasValue((OptionalDouble*)a));
         uint u = 4;
         Module1.SetValue((ln*)b, &u);
         Assert.True(Module1.HasValue((ln*)b) && *(uint*)b == 4);
@@ -86,10 +86,10 @@ public unsafe class NativeTests
         new Span<byte>(a, 16).Clear();
         new Span<byte>(b, 16).Clear();
         *(int*)(a + 8) = *(int*)(b + 8) = 40;
-        Assert.True(Module1.AreEqual((lr*)a, (lr*)b) && !Module1.AreNotEqual((fe*)a, (fe*)b));
+        Assert.True(Module1.AreEqual((MatchPosition*)a, (MatchPosition*)b) && !Module1.AreNotEqual((fe*)a, (fe*)b));
         Assert.True(Module1.PositionEquals((MatchPosition*)a, (MatchPosition*)b));
         b[12] = 1;
-        Assert.True(Module1.AreNotEqual((lr*)a, (lr*)b) && Module1.AreNotEqual((fe*)a, (fe*)b));
+        Assert.True(Module1.AreNotEqual((MatchPosition*)a, (MatchPosition*)b) && Module1.AreNotEqual((fe*)a, (fe*)b));
         b[12] = 0;
         *(int*)(b + 8) = 44;
         Assert.False(Module1.PositionEquals((MatchPosition*)a, (MatchPosition*)b));

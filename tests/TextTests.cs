@@ -17,23 +17,23 @@ public unsafe class TextTests
         return p;
     }
 
-    private static dsstl.bf* Text(string s)
+    private static dsstl.UnicodeString* Text(string s)
     {
-        dsstl.bf* p = (dsstl.bf*)New(28);
+        dsstl.UnicodeString* p = (dsstl.UnicodeString*)New(28);
         Module1.AssignAnsi(p, Ansi(s));
         return p;
     }
 
     private static string Wide(void* s) => new string(Module1.GetWideData((std.WideString*)s), 0, *(int*)((byte*)s + 16));
 
-    private static ATL.bl* CString(string s, ATL.bl* p = null)
+    private static ATL.CStringT* CString(string s, ATL.CStringT* p = null)
     {
-        p = p != null ? p : (ATL.bl*)New(4);
+        p = p != null ? p : (ATL.CStringT*)New(4);
         fixed (char* c = s) Module1.ConstructString(p, c, s.Length, null);
         return p;
     }
 
-    private static string CStr(ATL.bl* s) => new string((char*)*(int*)s);
+    private static string CStr(ATL.CStringT* s) => new string((char*)*(int*)s);
 
     private static std.NarrowString* Narrow(string s) => Module1.ConstructString((std.NarrowString*)New(24), Ansi(s), (uint)s.Length);
 
@@ -62,7 +62,7 @@ public unsafe class TextTests
     [Fact]
     public void LoadStringFillsCStringsAndWideStrings()
     {
-        ATL.bl* s = CString("keep");
+        ATL.CStringT* s = CString("keep");
         Assert.Equal(0, Module1.LoadString(s, 5000u));
         Assert.Equal(0, Module1.LoadString(s, Mod, 4002u));
         Assert.Equal("keep", CStr(s));
@@ -77,7 +77,7 @@ public unsafe class TextTests
         Assert.False(Module1.CheckImplicitLoad(s, Ansi("x")));
         Assert.Equal("Third string, longer", CStr(s));
 
-        dsstl.bf* w = (dsstl.bf*)New(28);
+        dsstl.UnicodeString* w = (dsstl.UnicodeString*)New(28);
         Assert.Equal(0, Module1.LoadString(w, Mod, 5000u));
         Assert.Equal(1, Module1.LoadString(w, Mod, 4003u));
         Assert.Equal("Third string, longer", Wide(w));
@@ -88,9 +88,9 @@ public unsafe class TextTests
     [Fact]
     public void CStringsAreBuiltAssignedCopiedAndSearched()
     {
-        ATL.bl* a = CString("a.b.c");
-        ATL.bl* b = CString("x", (ATL.bl*)New(8));
-        CString("y", (ATL.bl*)((byte*)b + 4));
+        ATL.CStringT* a = CString("a.b.c");
+        ATL.CStringT* b = CString("x", (ATL.CStringT*)New(8));
+        CString("y", (ATL.CStringT*)((byte*)b + 4));
         Assert.Equal("a.b.c", CStr(Module1.Assign(b, a)));
         Assert.Equal(3, Module1.ReverseFind(b, '.'));
         Assert.Equal(-1, Module1.ReverseFind(b, 'z'));
@@ -113,28 +113,28 @@ public unsafe class TextTests
     [Fact]
     public void WideTextIsSetFromAnsiComparedAndConvertedBack()
     {
-        dsstl.bf* t = Text("Hello World, Wide");
+        dsstl.UnicodeString* t = Text("Hello World, Wide");
         Assert.Equal("Hello World, Wide", Wide(t));
         Module1.MakeLower(t);
         Assert.Equal("hello world, wide", Wide(t));
-        Assert.Equal("hello world, wide", new string(Module1.ToMultiByte((dsstl.UnicodeString*)t, 0)));
+        Assert.Equal("hello world, wide", new string(Module1.ToMultiByte(t, 0)));
         Module1.AssignAnsi(t, (sbyte*)4001);
         Assert.Equal("Neutral", Wide(t));
         Module1.SetAnsiText(t, Ansi("\u00e9t\u00e9"), 3);
         Assert.Equal("\u00e9t\u00e9", Wide(t));
-        dsstl.bf* upper = Text("\u00c9T\u00c9");
+        dsstl.UnicodeString* upper = Text("\u00c9T\u00c9");
         Module1.MakeLower(upper);
         Assert.Equal("\u00c9t\u00c9", Wide(upper));
-        Assert.Equal(unchecked((sbyte)0xE9), *Module1.ToAnsi((dsstl.UnicodeString*)t));
-        Assert.Equal(new byte[] { 0xC3, 0xA9, 0x74, 0xC3, 0xA9, 0 }, new Span<byte>(Module1.ToMultiByte((dsstl.UnicodeString*)t, 65001), 6).ToArray());
+        Assert.Equal(unchecked((sbyte)0xE9), *Module1.ToAnsi(t));
+        Assert.Equal(new byte[] { 0xC3, 0xA9, 0x74, 0xC3, 0xA9, 0 }, new Span<byte>(Module1.ToMultiByte(t, 65001), 6).ToArray());
         Assert.Equal(0, *Module1.ToAnsi((dsstl.UnicodeString*)New(28)));
 
-        dsstl.bf* abc = Text("abc");
-        Assert.Equal(0, Module1.Compare((std.cz*)abc, (std.cz*)Text("abc")));
-        Assert.Equal(-1, Module1.Compare((std.cz*)abc, (std.cz*)Text("abd")));
-        Assert.Equal(1, Module1.Compare((std.cz*)Text("abd"), (std.cz*)abc));
-        Assert.Equal(1, Module1.Compare((std.cz*)abc, (std.cz*)Text("ab")));
-        Assert.Equal(-1, Module1.Compare((std.cz*)Text("ab"), (std.cz*)abc));
+        dsstl.UnicodeString* abc = Text("abc");
+        Assert.Equal(0, Module1.Compare((std.WideString*)abc, (std.WideString*)Text("abc")));
+        Assert.Equal(-1, Module1.Compare((std.WideString*)abc, (std.WideString*)Text("abd")));
+        Assert.Equal(1, Module1.Compare((std.WideString*)Text("abd"), (std.WideString*)abc));
+        Assert.Equal(1, Module1.Compare((std.WideString*)abc, (std.WideString*)Text("ab")));
+        Assert.Equal(-1, Module1.Compare((std.WideString*)Text("ab"), (std.WideString*)abc));
         Assert.False(Module1.AreNotEqual(Ansi("abc"), abc));
         Assert.True(Module1.AreNotEqual(Ansi("ab"), abc));
         Assert.True(Module1.AreNotEqual(Ansi("abd"), abc));
@@ -185,7 +185,7 @@ public unsafe class TextTests
         byte* h = New(48);
         var handler = (VdCConversionInformationHandler*)h;
         IUnknown* desc = Module1.CreateComObject(typeof(BASICVARDESC.IVDVariableDescription).GUID);
-        br* d = (br*)New(4);
+        VariableDescriptionPtr* d = (VariableDescriptionPtr*)New(4);
         *(int*)d = (int)desc;
         ImportConverterPtr* cp = (ImportConverterPtr*)New(4);
         *(int*)cp = (int)Module1.CreateComObject();
