@@ -39,7 +39,6 @@ internal partial class Module1
 
   /// <summary>
   /// Copy construction from a raw interface pointer: the wrapper stores it and adds a reference.
-  /// dfc, dff, dgu, dgv and dmq are this for their wrapper types.
   /// </summary>
   internal static unsafe T* ConstructFromRaw<T>(T* ptr, int p) where T : unmanaged
   {
@@ -48,36 +47,11 @@ internal partial class Module1
     return ptr;
   }
 
-    internal static unsafe VariableDescriptionPtr* dfc(VariableDescriptionPtr* a, int p)
-    {
-        return ConstructFromRaw(a, p);
-    }
-
-    internal static unsafe dj* dff(dj* a, int p)
-    {
-        return ConstructFromRaw(a, p);
-    }
-
-    internal static unsafe MetaInformationPtr* dgu(MetaInformationPtr* a, int p)
-    {
-        return ConstructFromRaw(a, p);
-    }
-
-    internal static unsafe RelatedFilePtr* dgv(RelatedFilePtr* a, int p)
-    {
-        return ConstructFromRaw(a, p);
-    }
-
-    internal static unsafe VariableDescriptionsPtr* dmq(VariableDescriptionsPtr* a, int p)
-    {
-        return ConstructFromRaw(a, p);
-    }
-
     /// <summary>
     /// Queries p for the wrapper's interface, releases what the wrapper held and stores the result,
     /// which is null when the query fails. A null p answers E_NOINTERFACE, as a failed query does.
     /// </summary>
-    internal static unsafe int dnh(VariableDescriptionPtr* a, IUnknown* p)
+    internal static unsafe int QueryInterfaceFrom(VariableDescriptionPtr* a, IUnknown* p)
     {
         int result = 0;
         int hr = E_NOINTERFACE;
@@ -94,7 +68,7 @@ internal partial class Module1
     /// Compares the objects behind the wrapper and p by their IUnknown, which is one pointer per
     /// object however it is reached: 0 for the same object. An empty side counts as null.
     /// </summary>
-    internal static unsafe int dil(ImportExportEventsPtr* a, CONVERTERMANAGER._IVDImportExportEvents* p)
+    internal static unsafe int CompareUnknown(ImportExportEventsPtr* a, CONVERTERMANAGER._IVDImportExportEvents* p)
     {
         return GetIdentity((void*)*(int*)a) - GetIdentity(p);
     }
@@ -165,7 +139,7 @@ internal partial class Module1
         return *(int*)a == 0;
     }
 
-    internal static unsafe void bxw(_variant_t* a)
+    internal static unsafe void Clear(_variant_t* a)
     {
         int hr = VariantClear((tagVARIANT*)a);
         if (hr < 0)
@@ -178,7 +152,7 @@ internal partial class Module1
     /// Destroys the members in the reverse of their order: the second descriptions, the second
     /// text, the import options, the first descriptions and the first text.
     /// </summary>
-    internal static unsafe void dmc(DsCImportOperationInfo* a)
+    internal static unsafe void Destroy(DsCImportOperationInfo* a)
     {
         Destroy(GetSecondDescriptions(a));
         TidyWideString((std.WideString*)GetSecondText(a));
@@ -190,7 +164,7 @@ internal partial class Module1
     /// <summary>
     /// The version info's handle is a native heap block that it owns.
     /// </summary>
-    internal static unsafe void fio(uint handle)
+    internal static unsafe void ReleaseHandle(uint handle)
     {
         free((void*)handle);
     }

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 internal partial class Module1
 {
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool dgg(fe* a, fe* iCmp)
+    internal static unsafe bool AreEqual(fe* a, fe* iCmp)
     {
         // The same kind of iterator as MatchPosition: the position at offset 8 and the byte at offset 12 decide.
         return AreEqual((MatchPosition*)a, (MatchPosition*)iCmp);

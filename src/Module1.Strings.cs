@@ -7,7 +7,7 @@ internal partial class Module1
     /// Finds string id % 16 in a string-table block: 16 entries, each a 16-bit count and that many
     /// UTF-16 units. An entry with no characters, or one past the block, gives null.
     /// </summary>
-    internal static unsafe ATL.ATLSTRINGRESOURCEIMAGE* czy(HINSTANCE__* hInstance, HRSRC__* hResource, uint id)
+    internal static unsafe ATL.ATLSTRINGRESOURCEIMAGE* GetStringResourceImage(HINSTANCE__* hInstance, HRSRC__* hResource, uint id)
     {
         byte* image = (byte*)LoadResource(hInstance, hResource);
         byte* end = image + SizeofResource(hInstance, hResource);
@@ -25,7 +25,7 @@ internal partial class Module1
     /// <summary>
     /// The first loaded module whose string table holds the id in that language, or null.
     /// </summary>
-    internal static unsafe HINSTANCE__* daa(uint id, ushort wLanguage)
+    internal static unsafe HINSTANCE__* FindStringResourceInstance(uint id, ushort wLanguage)
     {
         HINSTANCE__* instance;
         for (int index = 0; (instance = GetResourceInstance(index)) != null; index++)
@@ -39,7 +39,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool cln(dsstl.UnicodeString* a, HINSTANCE__* hInst, uint nID)
+    internal static unsafe bool TryLoadString(dsstl.UnicodeString* a, HINSTANCE__* hInst, uint nID)
     {
         ATL.ATLSTRINGRESOURCEIMAGE* image = FindStringResourceImage(hInst, nID);
         if (image == null)
@@ -47,14 +47,14 @@ internal partial class Module1
             return false;
         }
         int length = *(ushort*)image;
-        CopyChars(cdf(a, (uint)length, false), length, (char*)((nint)image + 2), length);
-        cdg(a, (uint)length);
+        CopyChars(GetBuffer(a, (uint)length, false), length, (char*)((nint)image + 2), length);
+        ReleaseBufferSetLength(a, (uint)length);
         return true;
     }
 
-    internal static unsafe int ddf(dsstl.UnicodeString* a, uint nID)
+    internal static unsafe int LoadString(dsstl.UnicodeString* a, uint nID)
     {
-        HINSTANCE__* instance = daa(nID, 0);
+        HINSTANCE__* instance = FindStringResourceInstance(nID, 0);
         if (instance == null)
         {
             return 0;
@@ -63,12 +63,12 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool ctm(dsstl.UnicodeString* a, void* pv)
+    internal static unsafe bool CheckImplicitLoad(dsstl.UnicodeString* a, void* pv)
     {
         bool loaded = false;
         if (pv != null && ((nint)pv & -65536) == 0)
         {
-            ddf(a, (uint)(ushort)(nint)pv);
+            LoadString(a, (uint)(ushort)(nint)pv);
             loaded = true;
         }
         return loaded;
@@ -78,25 +78,25 @@ internal partial class Module1
     // in characters, the terminator not counted); the CString holds a pointer to the characters.
     // A zeroed 4-byte slot (a null pointer) is an empty string without a block.
 
-    internal static unsafe void cgo(ATL.CSimpleStringT* a, char* pch, int nLength, ATL.IAtlStringMgr* pStringMgr)
+    internal static unsafe void ConstructString(ATL.CSimpleStringT* a, char* pch, int nLength, ATL.IAtlStringMgr* pStringMgr)
     {
         *(int*)a = 0;
-        memcpy(cgs(a, nLength), pch, (uint)(nLength * 2));
-        cgt(a, nLength);
+        memcpy(GetBuffer(a, nLength), pch, (uint)(nLength * 2));
+        ReleaseBufferSetLength(a, nLength);
     }
 
-    internal static unsafe void cgq(ATL.CSimpleStringT* a, ATL.CSimpleStringT* strSrc)
+    internal static unsafe void Assign(ATL.CSimpleStringT* a, ATL.CSimpleStringT* strSrc)
     {
         int length = *(int*)strSrc == 0 ? 0 : *(int*)(*(int*)strSrc - 8);
-        char* buffer = cgs(a, length);
+        char* buffer = GetBuffer(a, length);
         memmove(buffer, (void*)*(int*)strSrc, (uint)(length * 2));
-        cgt(a, length);
+        ReleaseBufferSetLength(a, length);
     }
 
     /// <summary>
     /// A buffer of at least nMinBufferLength characters (and a terminator), keeping the text.
     /// </summary>
-    internal static unsafe char* cgs(ATL.CSimpleStringT* a, int nMinBufferLength)
+    internal static unsafe char* GetBuffer(ATL.CSimpleStringT* a, int nMinBufferLength)
     {
         char* chars = (char*)*(int*)a;
         if (chars == null || *(int*)((nint)chars - 4) < nMinBufferLength)
@@ -115,7 +115,7 @@ internal partial class Module1
         return chars;
     }
 
-    internal static unsafe void cgt(ATL.CSimpleStringT* a, int nNewLength)
+    internal static unsafe void ReleaseBufferSetLength(ATL.CSimpleStringT* a, int nNewLength)
     {
         char* chars = (char*)*(int*)a;
         *(int*)((nint)chars - 8) = nNewLength;
@@ -153,17 +153,17 @@ internal partial class Module1
     /// A buffer of at least nLength characters (and a terminator); without bKeepText the string is
     /// emptied first, so nothing is copied.
     /// </summary>
-    internal static unsafe char* cdf(dsstl.UnicodeString* a, uint nLength, [MarshalAs(UnmanagedType.U1)] bool bKeepText)
+    internal static unsafe char* GetBuffer(dsstl.UnicodeString* a, uint nLength, [MarshalAs(UnmanagedType.U1)] bool bKeepText)
     {
         if (!bKeepText)
         {
-            cdg(a, 0u);
+            ReleaseBufferSetLength(a, 0u);
         }
         ReserveWide((std.WideString*)a, nLength);
         return GetWideData((std.WideString*)a);
     }
 
-    internal static unsafe void cdg(dsstl.UnicodeString* a, uint nLength)
+    internal static unsafe void ReleaseBufferSetLength(dsstl.UnicodeString* a, uint nLength)
     {
         *(int*)((nint)a + 16) = (int)nLength;
         GetWideData((std.WideString*)a)[nLength] = '\0';
@@ -190,7 +190,7 @@ internal partial class Module1
     /// Compares count characters of the string from pos (fewer where it ends first) with length
     /// characters at ptr: -1, 0 or 1, a shorter equal beginning ordering first.
     /// </summary>
-    internal static unsafe int dji(std.WideString* a, uint pos, uint count, char* ptr, uint length)
+    internal static unsafe int Compare(std.WideString* a, uint pos, uint count, char* ptr, uint length)
     {
         uint size = (uint)(*(int*)((nint)a + 16));
         if (count > size - pos)
@@ -213,7 +213,7 @@ internal partial class Module1
     /// wide string.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool diw(sbyte* left, dsstl.UnicodeString* right)
+    internal static unsafe bool AreEqual(sbyte* left, dsstl.UnicodeString* right)
     {
         uint length = (uint)(*(int*)((nint)right + 16));
         char* chars = GetWideData((std.WideString*)right);
@@ -283,7 +283,7 @@ internal partial class Module1
     /// variable description and a copy of the text. An entry: next at 0, progress at 4, the
     /// description at 8, the text (a dsstl.UnicodeString) at 12; 40 bytes.
     /// </summary>
-    internal static unsafe void dcu(VdCConversionInformationHandler* a, VariableDescriptionPtr* rspiVariableDescription, uint ulProgressValue, dsstl.UnicodeString* text, [MarshalAs(UnmanagedType.U1)] bool bIsAbsoluteProgressValue)
+    internal static unsafe void UpdateProgress(VdCConversionInformationHandler* a, VariableDescriptionPtr* rspiVariableDescription, uint ulProgressValue, dsstl.UnicodeString* text, [MarshalAs(UnmanagedType.U1)] bool bIsAbsoluteProgressValue)
     {
         if (bIsAbsoluteProgressValue)
         {
@@ -303,8 +303,8 @@ internal partial class Module1
         }
         dsstl.UnicodeString* copy = (dsstl.UnicodeString*)((nint)entry + 12);
         uint length = (uint)(*(int*)((nint)text + 16));
-        memcpy(cdf(copy, length, false), GetWideData((std.WideString*)text), length * 2u);
-        cdg(copy, length);
+        memcpy(GetBuffer(copy, length, false), GetWideData((std.WideString*)text), length * 2u);
+        ReleaseBufferSetLength(copy, length);
         int* link = (int*)((nint)a + 40);
         while (*link != 0)
         {

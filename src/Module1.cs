@@ -89,7 +89,7 @@ internal partial class Module1
         {
             return null;
         }
-        return czy(hInstance, resource, id);
+        return GetStringResourceImage(hInstance, resource, id);
     }
 
     /// <summary>
@@ -103,7 +103,7 @@ internal partial class Module1
         {
             return null;
         }
-        return czy(hInstance, resource, id);
+        return GetStringResourceImage(hInstance, resource, id);
     }
 
     internal static unsafe _variant_t* ConstructVariant(_variant_t* a, int lSrc, ushort vtSrc)
@@ -162,17 +162,17 @@ internal partial class Module1
             nSrcLength = (int)wcslen(pszSrc) + 1;
         }
         // wmemcpy_s fails when the destination is shorter than the source, and its error code is
-        // passed to bva rather than ignored.
-        bva(wmemcpy_s(pszDest, (uint)nDestLength, pszSrc, (uint)nSrcLength));
+        // passed to CrtErrorCheck rather than ignored.
+        CrtErrorCheck(wmemcpy_s(pszDest, (uint)nDestLength, pszSrc, (uint)nSrcLength));
     }
 
     internal static unsafe void UpdateProgress(VdCConversionInformationHandler* a, VariableDescriptionPtr* rspiVariableDescription, uint ulProgressValue, uint uiDescriptionID, [MarshalAs(UnmanagedType.U1)] bool bIsAbsoluteProgressValue)
     {
-        // Progress is reported only when ddf returns nonzero for the description text stored at
-        // offset 12 and this description id.
-        if (ddf((dsstl.UnicodeString*)((nint)a + 12), uiDescriptionID) != 0)
+        // Progress is reported only when LoadString returns nonzero for the description text stored
+        // at offset 12 and this description id.
+        if (LoadString((dsstl.UnicodeString*)((nint)a + 12), uiDescriptionID) != 0)
         {
-            dcu(a, rspiVariableDescription, ulProgressValue, (dsstl.UnicodeString*)((nint)a + 12), bIsAbsoluteProgressValue);
+            UpdateProgress(a, rspiVariableDescription, ulProgressValue, (dsstl.UnicodeString*)((nint)a + 12), bIsAbsoluteProgressValue);
         }
     }
 
@@ -182,7 +182,7 @@ internal partial class Module1
         uint handle = (uint)(*(int*)a);
         if (handle != 0u)
         {
-            fio(handle);
+            ReleaseHandle(handle);
         }
     }
 
@@ -221,7 +221,7 @@ internal partial class Module1
 
     internal static unsafe ATL.CStringT* Assign(ATL.CStringT* a, ATL.CStringT* strSrc)
     {
-        cgq((ATL.CSimpleStringT*)a, (ATL.CSimpleStringT*)strSrc);
+        Assign((ATL.CSimpleStringT*)a, (ATL.CSimpleStringT*)strSrc);
         return a;
     }
 
@@ -242,7 +242,7 @@ internal partial class Module1
     {
         // Finds which loaded module holds the string with this id; when no module does, the string
         // is left unchanged and 0 is returned.
-        HINSTANCE__* instance = daa(nID, 0);
+        HINSTANCE__* instance = FindStringResourceInstance(nID, 0);
         if (instance == null)
         {
             return 0;
@@ -258,7 +258,7 @@ internal partial class Module1
 
     internal static unsafe VariableDescriptionPtr* ConstructCopy(VariableDescriptionPtr* a, VariableDescriptionPtr* cp)
     {
-        return dfc(a, *(int*)cp);
+        return ConstructFromRaw(a, *(int*)cp);
     }
 
     internal static unsafe void Destroy(VariableDescriptionPtr* a)
@@ -291,7 +291,7 @@ internal partial class Module1
 
     internal static unsafe dj* ConstructCopy(dj* a, dj* cp)
     {
-        return dff(a, *(int*)cp);
+        return ConstructFromRaw(a, *(int*)cp);
     }
 
     internal static unsafe void Destroy(MetaInformationPtr* a)
@@ -383,7 +383,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool AreNotEqual(fe* a, fe* iCmp)
     {
-        return !dgg(a, iCmp);
+        return !AreEqual(a, iCmp);
     }
 
     internal static unsafe CONVERTERMANAGER._IVDImportExportEvents* Dereference(ImportExportEventsPtr* a)
@@ -483,12 +483,12 @@ internal partial class Module1
 
     internal static unsafe int LoadString(dsstl.UnicodeString* a, HINSTANCE__* hInst, uint nID)
     {
-        return cln(a, hInst, nID) ? 1 : 0;
+        return TryLoadString(a, hInst, nID) ? 1 : 0;
     }
 
     internal static unsafe ATL.CStringT* ConstructString(ATL.CStringT* a, char* pch, int nLength, ATL.IAtlStringMgr* pStringMgr)
     {
-        cgo((ATL.CSimpleStringT*)a, pch, nLength, pStringMgr);
+        ConstructString((ATL.CSimpleStringT*)a, pch, nLength, pStringMgr);
         return a;
     }
 
@@ -503,10 +503,10 @@ internal partial class Module1
         // with no terminator. The count is passed as the source length so CopyChars never has to
         // scan for a null.
         int length = *(ushort*)image;
-        CopyChars(cgs((ATL.CSimpleStringT*)a, length), length, (char*)((nint)image + 2), *(ushort*)image);
+        CopyChars(GetBuffer((ATL.CSimpleStringT*)a, length), length, (char*)((nint)image + 2), *(ushort*)image);
         // Sets the string length to the copied count; the buffer obtained just before is not
         // null-terminated by the copy itself.
-        cgt((ATL.CSimpleStringT*)a, length);
+        ReleaseBufferSetLength((ATL.CSimpleStringT*)a, length);
         return 1;
     }
 
@@ -535,7 +535,7 @@ internal partial class Module1
 
     internal static unsafe MetaInformationPtr* ConstructCopy(MetaInformationPtr* a, MetaInformationPtr* cp)
     {
-        return dgu(a, *(int*)cp);
+        return ConstructFromRaw(a, *(int*)cp);
     }
 
     internal static unsafe BASICVARDESC.IVDMetaInformations* Dereference(MetaInformationsPtr* a)
@@ -556,7 +556,7 @@ internal partial class Module1
 
     internal static unsafe RelatedFilePtr* ConstructCopy(RelatedFilePtr* a, RelatedFilePtr* cp)
     {
-        return dgv(a, *(int*)cp);
+        return ConstructFromRaw(a, *(int*)cp);
     }
 
     internal static unsafe BASICVARDESC.IVDRelatedFile* GetInterfacePtr(RelatedFilePtr* a)
@@ -616,13 +616,13 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsSameObject(ImportExportEventsPtr* a, CONVERTERMANAGER._IVDImportExportEvents* p)
     {
-        // Pointer identity is checked first as a fast path. Only when the pointers differ does dil
-        // decide, and a return of 0 from it counts as the same object.
+        // Pointer identity is checked first as a fast path. Only when the pointers differ does
+        // CompareUnknown decide, and a return of 0 from it counts as the same object.
         if ((CONVERTERMANAGER._IVDImportExportEvents*)*(int*)a == p)
         {
             return true;
         }
-        return dil(a, p) == 0;
+        return CompareUnknown(a, p) == 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -648,7 +648,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool AreNotEqual(sbyte* _L, dsstl.UnicodeString* _R)
     {
-        return !diw(_L, _R);
+        return !AreEqual(_L, _R);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -757,9 +757,9 @@ internal partial class Module1
 
     internal static unsafe void AssignAnsi(dsstl.UnicodeString* pStr, sbyte* pszSrc)
     {
-        // ctm gets the first chance to handle the source. The ANSI conversion below runs only when
-        // ctm reports that it did not handle it.
-        if (!ctm(pStr, (void*)pszSrc))
+        // CheckImplicitLoad gets the first chance to handle the source. The ANSI conversion below
+        // runs only when CheckImplicitLoad reports that it did not handle it.
+        if (!CheckImplicitLoad(pStr, (void*)pszSrc))
         {
             SetAnsiText(pStr, pszSrc, (int)strlen(pszSrc));
         }
@@ -774,8 +774,8 @@ internal partial class Module1
         // The destination buffer is sized to nLen characters, and the final length is then set to
         // nLen. This assumes each ANSI byte produces exactly one UTF-16 unit, which holds for
         // single-byte code pages.
-        MultiByteToWideChar(0u, 0u, pszSrc, count, cdf(a, (uint)nLen, true), count);
-        cdg(a, (uint)nLen);
+        MultiByteToWideChar(0u, 0u, pszSrc, count, GetBuffer(a, (uint)nLen, true), count);
+        ReleaseBufferSetLength(a, (uint)nLen);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -797,7 +797,7 @@ internal partial class Module1
     internal static unsafe int Compare(std.WideString* a, std.WideString* _Right)
     {
         uint rightLength = (uint)(*(int*)((nint)_Right + 16));
-        return dji(a, 0u, (uint)(*(int*)((nint)a + 16)), GetWideData(_Right), rightLength);
+        return Compare(a, 0u, (uint)(*(int*)((nint)a + 16)), GetWideData(_Right), rightLength);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -827,7 +827,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void* DeletingDestroy(DsCImportOperationInfo* a, uint flags)
     {
-        dmc(a);
+        Destroy(a);
         if ((flags & 1u) != 0u)
         {
             delete((void*)a);
@@ -837,7 +837,7 @@ internal partial class Module1
 
     internal static unsafe VariableDescriptionsPtr* ConstructCopy(VariableDescriptionsPtr* a, VariableDescriptionsPtr* cp)
     {
-        return dmq(a, *(int*)cp);
+        return ConstructFromRaw(a, *(int*)cp);
     }
 
     internal static unsafe void Destroy(ImportExportOptionsPtr* a)
@@ -881,9 +881,10 @@ internal partial class Module1
 
     internal static unsafe VariableDescriptionPtr* AssignFromUnknown(VariableDescriptionPtr* a, IUnknown* p)
     {
-        int hr = dnh(a, p);
-        // E_NOINTERFACE is tolerated and leaves the wrapper in whatever state dnh set, so the
-        // caller must test for null afterwards. Every other failure HRESULT raises an error.
+        int hr = QueryInterfaceFrom(a, p);
+        // E_NOINTERFACE is tolerated and leaves the wrapper in whatever state QueryInterfaceFrom
+        // set, so the caller must test for null afterwards. Every other failure HRESULT raises an
+        // error.
         if (hr < 0 && hr != E_NOINTERFACE)
         {
             _com_issue_error(hr);
@@ -939,7 +940,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void Attach(_variant_t* a, tagVARIANT* varSrc)
     {
-        bxw(a);
+        Clear(a);
         memcpy_s((void*)a, 16u, (void*)varSrc, 16u);
         *(short*)varSrc = (short)VarEnum.VT_EMPTY;
     }

@@ -159,7 +159,7 @@ internal partial class Module1
     /// <summary>
     /// Raises the error of a failed C runtime call as an HRESULT; 0 passes through.
     /// </summary>
-    internal static int bva(int error)
+    internal static int CrtErrorCheck(int error)
     {
         if (error == 12)
         {
