@@ -112,15 +112,7 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool PtrNotEqualsNull(ImportExportOptionsPtr* ptr, int @null)
   {
-    return !PtrEqualsNull(ptr, @null);
-  }
-
-  [return: MarshalAs(UnmanagedType.U1)]
-  internal static unsafe bool PtrEqualsNull(ImportExportOptionsPtr* ptr, int @null)
-  {
-    if (@null != 0)
-      _com_issue_error(E_POINTER);
-    return *(int*) ptr == 0;
+    return IsNotNull(ptr, @null);
   }
 
     [return: MarshalAs(UnmanagedType.U1)]
