@@ -34,7 +34,7 @@ internal class DsCCommonBusDataImporter : IDisposable
 	public unsafe void Dispose()
 	{
 		m_BUSConversionHelper.Dispose();
-		Module1.delete((void*)m_pUserErrorInfo);
+		Module1.delete(m_pUserErrorInfo);
 		m_pUserErrorInfo = null;
 	}
 }

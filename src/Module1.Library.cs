@@ -110,13 +110,13 @@ internal partial class Module1
 
   internal static unsafe FlagRecord* ClearFlag(FlagRecord* record)
   {
-    *((sbyte*) record + 8) = (sbyte) 0;
+    *((sbyte*) record + 8) = 0;
     return record;
   }
 
   internal static unsafe FlagState* ClearFlag(FlagState* state)
   {
-    *((sbyte*) state + 4) = (sbyte) 0;
+    *((sbyte*) state + 4) = 0;
     return state;
   }
 
@@ -239,13 +239,13 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool GetFlag(FlaggedPtrList* list)
   {
-    return *((byte*) list + 12) != (byte) 0;
+    return *((byte*) list + 12) != 0;
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool GetFlag(FlagState* state)
   {
-    return *((byte*) state + 4) != (byte) 0;
+    return *((byte*) state + 4) != 0;
   }
 
   internal static unsafe ItemPtr* DereferenceIterator(std.PtrListIterator* iterator)
@@ -262,7 +262,7 @@ internal partial class Module1
 
   internal static unsafe void DeallocateNode(std.PtrNodeAllocator* allocator, std.PtrListTypes._Node* _Ptr, uint count)
   {
-    delete((void*) _Ptr);
+    delete(_Ptr);
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
@@ -283,8 +283,7 @@ internal partial class Module1
 
   internal static unsafe void InsertRange(std.PtrList* list, std.PtrListIterator _Where, std.PtrListIterator _First, std.PtrListIterator _Last)
   {
-    std.forward_iterator_tag tag = new std.forward_iterator_tag();
-    InsertRangeImpl(list, _Where, _First, _Last, tag);
+    InsertRangeImpl(list, _Where, _First, _Last, new std.forward_iterator_tag());
   }
 
   internal static unsafe void DestroyNode(std.PtrNodeAllocator* _Alval, std.PtrListTypes._Node* _Pdest)
@@ -335,7 +334,7 @@ internal partial class Module1
 
   internal static unsafe void ConstructItemAt(ItemPtr* _Ptr, ItemPtr* _Val)
   {
-    void* place = (void*) _Ptr;
+    void* place = _Ptr;
     bool constructed = false;
     try
     {
@@ -351,7 +350,7 @@ internal partial class Module1
     {
       // This runs only if construction threw, and returns the storage.
       if (!constructed)
-        delete((void*) _Ptr, place);
+        delete(_Ptr, place);
     }
   }
 
@@ -493,7 +492,7 @@ internal partial class Module1
       finally
       {
         if (!constructed)
-          delete((void*) memory);
+          delete(memory);
       }
       *(int*) bstr = (int) data;
       // The slot is set before the failure check. On allocation failure, the object holds null and
@@ -619,7 +618,7 @@ internal partial class Module1
     // An end-of-file argument is not written. It reports success as 0, so callers never see -1 for
     // a flush-style call.
     if (_Meta == -1)
-      return _Meta == -1 ? 0 : _Meta;
+      return 0;
     if (PutPointer(baseBuffer) != null && PutPointer(baseBuffer) < PutEnd(baseBuffer))
     {
       *PutIncrement(baseBuffer) = (sbyte) _Meta;
@@ -652,7 +651,7 @@ internal partial class Module1
     sbyte* newBuffer = AllocateChars(newSize, 0);
     sbyte* oldBuffer = GetBack(baseBuffer);
     if (0U < (uint) oldSize)
-      memcpy((void*) newBuffer, (void*) oldBuffer, (uint) oldSize);
+      memcpy(newBuffer, oldBuffer, (uint) oldSize);
     // A first allocation makes the whole block the put area. The get area is left empty when bit 4
     // (no reading) is set, and otherwise covers one character.
     if (oldSize == 0)
@@ -677,7 +676,7 @@ internal partial class Module1
     // The old block is freed only when bit 1 shows this buffer allocated it. Storage supplied from
     // outside is left alone. After growing, the buffer always owns its storage.
     if ((*(int*) ((byte*) buffer + 64) & 1) != 0)
-      delete((void*) oldBuffer);
+      delete(oldBuffer);
     *(int*) ((byte*) buffer + 64) = *(int*) ((byte*) buffer + 64) | 1;
     *PutIncrement(baseBuffer) = (sbyte) _Meta;
     return _Meta;
@@ -763,7 +762,7 @@ internal partial class Module1
       // pointer is cleared so the text is not freed twice.
       if ((uint) *(int*) ((byte*) _Right + 20) < 16U)
       {
-        memmove((void*) text, (void*) _Right, (uint) (*(int*) ((byte*) _Right + 16) + 1));
+        memmove(text, _Right, (uint) (*(int*) ((byte*) _Right + 16) + 1));
       }
       else
       {
@@ -794,7 +793,7 @@ internal partial class Module1
     if (*(int*) ((byte*) text + 16) != 0)
       WideCharToMultiByte(uiCodepage, 0U, GetWideData((std.WideString*) text), length, result, required, null, null);
     else
-      *result = (sbyte) 0;
+      *result = 0;
     return result;
   }
 
@@ -823,7 +822,7 @@ internal partial class Module1
     // Storage is freed only when bit 1 shows ownership. The bit is then cleared, so a second tidy
     // never frees the block twice.
     if ((*(int*) ((byte*) buffer + 64) & 1) != 0)
-      delete((void*) GetBack(baseBuffer));
+      delete(GetBack(baseBuffer));
     SetGet(baseBuffer, null, null, null);
     SetPut(baseBuffer, null, null);
     *(int*) ((byte*) buffer + 60) = 0;
@@ -927,7 +926,7 @@ internal partial class Module1
     if (x != null)
     {
       DestroyMatchResults(x);
-      delete((void*) x);
+      delete(x);
     }
   }
 
@@ -977,14 +976,13 @@ internal partial class Module1
   internal static unsafe Guid InlineGuidGuid(_GUID* guid)
   {
     // The fields are read in GUID layout: one 4-byte part, two 2-byte parts and 8 single bytes.
-    Guid managed = new Guid(*(uint*) guid, *(ushort*) ((byte*) guid + 4), *(ushort*) ((byte*) guid + 6), *((byte*) guid + 8), *((byte*) guid + 9), *((byte*) guid + 10), *((byte*) guid + 11), *((byte*) guid + 12), *((byte*) guid + 13), *((byte*) guid + 14), *((byte*) guid + 15));
-    return managed;
+    return new Guid(*(uint*) guid, *(ushort*) ((byte*) guid + 4), *(ushort*) ((byte*) guid + 6), *((byte*) guid + 8), *((byte*) guid + 9), *((byte*) guid + 10), *((byte*) guid + 11), *((byte*) guid + 12), *((byte*) guid + 13), *((byte*) guid + 14), *((byte*) guid + 15));
   }
 
   [SecuritySafeCritical]
   internal static unsafe int NullRef(void* cookie)
   {
-    GC.KeepAlive((object) int.MaxValue);
+    GC.KeepAlive(int.MaxValue);
     return 0;
   }
 

@@ -179,7 +179,7 @@ internal partial class Module1
     if (newCapacity < 8U || newCapacity <= capacity)
       return;
     char* buffer = (char*) @new((newCapacity + 1U) * 2U);
-    memcpy((void*) buffer, (void*) GetWideData(a), (uint) (*(int*) ((byte*) a + 16) + 1) * 2U);
+    memcpy(buffer, GetWideData(a), (uint) (*(int*) ((byte*) a + 16) + 1) * 2U);
     if (capacity >= 8U)
       delete((void*) *(int*) a);
     *(int*) a = (int) buffer;
@@ -241,7 +241,7 @@ internal partial class Module1
       delete((void*) *(int*) text);
     *(int*) ((byte*) text + 20) = 15;
     *(int*) ((byte*) text + 16) = (int) newSize;
-    *((sbyte*) text + newSize) = (sbyte) 0;
+    *((sbyte*) text + newSize) = 0;
   }
 
   /// <summary>
@@ -260,8 +260,8 @@ internal partial class Module1
       *(int*) ((byte*) text + 20) = (int) count;
     }
     sbyte* chars = GetCString(text);
-    memcpy((void*) chars, (void*) ptr, count);
-    chars[count] = (sbyte) 0;
+    memcpy(chars, ptr, count);
+    chars[count] = 0;
     *(int*) ((byte*) text + 16) = (int) count;
     return text;
   }
@@ -325,7 +325,7 @@ internal partial class Module1
       byte* next = (byte*) *(int*) entry;
       ReleasePtr(entry + 8);
       TidyWideString((std.WideString*) (entry + 12));
-      delete((void*) entry);
+      delete(entry);
       entry = next;
     }
     *(int*) list = 0;

@@ -759,7 +759,7 @@ internal partial class Module1
     {
         // CheckImplicitLoad gets the first chance to handle the source. The ANSI conversion below
         // runs only when CheckImplicitLoad reports that it did not handle it.
-        if (!CheckImplicitLoad(pStr, (void*)pszSrc))
+        if (!CheckImplicitLoad(pStr, pszSrc))
         {
             SetAnsiText(pStr, pszSrc, (int)strlen(pszSrc));
         }
@@ -830,9 +830,9 @@ internal partial class Module1
         Destroy(a);
         if ((flags & 1u) != 0u)
         {
-            delete((void*)a);
+            delete(a);
         }
-        return (void*)a;
+        return a;
     }
 
     internal static unsafe VariableDescriptionsPtr* ConstructCopy(VariableDescriptionsPtr* a, VariableDescriptionsPtr* cp)
@@ -941,7 +941,7 @@ internal partial class Module1
     internal static unsafe void Attach(_variant_t* a, tagVARIANT* varSrc)
     {
         Clear(a);
-        memcpy_s((void*)a, 16u, (void*)varSrc, 16u);
+        memcpy_s(a, 16u, varSrc, 16u);
         *(short*)varSrc = (short)VarEnum.VT_EMPTY;
     }
 
